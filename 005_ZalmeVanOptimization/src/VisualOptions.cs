@@ -1,0 +1,8 @@
+namespace ZalmeVan.Optimization
+{
+	public enum VisualOptions
+	{
+		SolarResults,
+		IsovistResults
+	}
+}

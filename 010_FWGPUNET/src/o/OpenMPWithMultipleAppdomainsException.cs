@@ -1,0 +1,15 @@
+using System;
+using System.Runtime.Serialization;
+namespace o
+{
+	[Serializable]
+	internal class OpenMPWithMultipleAppdomainsException : Exception
+	{
+		protected OpenMPWithMultipleAppdomainsException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{
+		}
+		public OpenMPWithMultipleAppdomainsException()
+		{
+		}
+	}
+}
