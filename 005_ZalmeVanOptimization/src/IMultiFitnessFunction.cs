@@ -19,6 +19,6 @@ namespace ZalmeVan.Optimization
 		/// <summary>
 		/// Calculation methods
 		/// </summary>
-		CalculateVia RunVia { get; set; }
+		CalculationType.Method RunVia { get; set; }
 	}
 }

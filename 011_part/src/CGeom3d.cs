@@ -1173,7 +1173,7 @@ public partial class CGeom3d : IDisposable
 		{
 			angle = 4.71238898038469;
 		}
-		if (pointY < 0.0)
+		if (pointY < -1E-06)
 		{
 			angle += Math.PI;
 		}
