@@ -50,7 +50,7 @@ namespace ZalmeVan.Geometry
 
 	        double r = Math.Round (v/precision/ex)*ex;
 	        if (vn == r)
-	            return vn;
+	            return vn * precision;
 	        else
 	            return v;
 	    }

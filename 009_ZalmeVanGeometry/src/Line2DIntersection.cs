@@ -722,23 +722,11 @@ namespace ZalmeVan.Geometry
 		public static Line2DLocation LocateCollinear(Vector2d a, Vector2d b, Vector2d q)
 		{
             double epsilon = 0.00000001;
-			if (q.X < epsilon && q.Y < epsilon) 
-			{ 
-				return Line2DLocation.Start; 
-			}
-			if (a.X < epsilon && a.Y < epsilon)
-			{
-				return Line2DLocation.Start;
-			}
 			// q within epsilon of a on both axes (strict <) counts as Start. This is tested before
 			// b, so on a segment where a and b nearly coincide the result is Start.
 			if (System.Math.Abs(q.X - a.X) < epsilon && System.Math.Abs(q.Y - a.Y) < epsilon) 
 			{ 
 				return Line2DLocation.Start; 
-			}
-			if (b.X < epsilon && b.Y < epsilon)
-			{
-				return Line2DLocation.End;
 			}
 			// The same strict-tolerance match against b gives End.
 			if (System.Math.Abs(q.X - b.X) < epsilon && System.Math.Abs(q.Y - b.Y) < epsilon) 
@@ -766,11 +754,11 @@ namespace ZalmeVan.Geometry
 
 		public static Line2DLocation LocateCollinear(Vector2d a, Vector2d b, Vector2d q, double epsilon)
 		{
-			if (a.X < epsilon && q.X < epsilon || a.Y < epsilon && q.Y < epsilon || System.Math.Abs(a.X - q.X) <= epsilon && System.Math.Abs(a.Y - q.Y) <= epsilon) 
+			if (System.Math.Abs(a.X - q.X) <= epsilon && System.Math.Abs(a.Y - q.Y) <= epsilon) 
 			{ 
 				return Line2DLocation.Start; 
 			}
-			if (b.X < epsilon && q.X < epsilon || a.Y < epsilon && q.Y < epsilon || System.Math.Abs(b.X - q.X) <= epsilon && System.Math.Abs(b.Y - q.Y) <= epsilon) 
+			if (System.Math.Abs(b.X - q.X) <= epsilon && System.Math.Abs(b.Y - q.Y) <= epsilon) 
 			{ 
 				return Line2DLocation.End; 
 			}
