@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using ZalmeVan.Geometry.ReversedRTree;
 
 namespace ZalmeVan.Geometry.PlotGeneration
 {
@@ -757,7 +758,9 @@ namespace ZalmeVan.Geometry.PlotGeneration
 
             subj.Clear();
             subj.Add(pt1);
-            subj.Add(sln[0]);
+            c.Clear();
+            c.AddPaths(subj, ClipperLib.PolyType.ptSubject, true);
+            c.AddPath(pt2, ClipperLib.PolyType.ptClip, true);
 
             c.Execute(ClipperLib.ClipType.ctDifference, cp);
 
@@ -818,8 +821,10 @@ namespace ZalmeVan.Geometry.PlotGeneration
             }
 
 
-            List<List<ClipperLib.IntPoint>> result = ClipperLib.Clipper.OffsetPaths(pts, -_offsetDist, ClipperLib.JoinType.jtMiter,
-                ClipperLib.EndType_.etClosed, 5);
+            List<List<ClipperLib.IntPoint>> result = new List<List<ClipperLib.IntPoint>>();
+            ClipperLib.ClipperOffset resultOffset = new ClipperLib.ClipperOffset(5);
+            resultOffset.AddPaths(pts, ClipperLib.JoinType.jtMiter, ClipperLib.EndType.etClosedPolygon);
+            resultOffset.Execute(ref result, -_offsetDist);
 
             List<OpenTK.Vector2d> offsetPolygon = new List<OpenTK.Vector2d>();
             //cleanse offsetted polygon by removing unnecessary vertices
@@ -870,8 +875,10 @@ namespace ZalmeVan.Geometry.PlotGeneration
                     pts.Add(new ClipperLib.IntPoint((long)_polygons[p].Vertices[i].X, (long)_polygons[p].Vertices[i].Y));
                 }
 
-                List<List<ClipperLib.IntPoint>> result = ClipperLib.Clipper.OffsetPaths(new List<List<ClipperLib.IntPoint>>() { pts }, -_offsetDist, ClipperLib.JoinType.jtMiter,
-                    ClipperLib.EndType_.etClosed, 5);
+                List<List<ClipperLib.IntPoint>> result = new List<List<ClipperLib.IntPoint>>();
+                ClipperLib.ClipperOffset resultOffset = new ClipperLib.ClipperOffset(5);
+                resultOffset.AddPaths(new List<List<ClipperLib.IntPoint>>() { pts }, ClipperLib.JoinType.jtMiter, ClipperLib.EndType.etClosedPolygon);
+                resultOffset.Execute(ref result, -_offsetDist);
 
                 List<ClipperLib.IntPoint> offsetPolygon = new List<ClipperLib.IntPoint>();
                 //cleanse offsetted polygon by removing unnecessary vertices
@@ -930,8 +937,10 @@ namespace ZalmeVan.Geometry.PlotGeneration
             pts.Add(vertices);
 
 
-            List<List<ClipperLib.IntPoint>> result = ClipperLib.Clipper.OffsetPaths(pts, -_offsetDist, ClipperLib.JoinType.jtMiter,
-                 ClipperLib.EndType_.etClosed, 5);
+            List<List<ClipperLib.IntPoint>> result = new List<List<ClipperLib.IntPoint>>();
+            ClipperLib.ClipperOffset resultOffset = new ClipperLib.ClipperOffset(5);
+            resultOffset.AddPaths(pts, ClipperLib.JoinType.jtMiter, ClipperLib.EndType.etClosedPolygon);
+            resultOffset.Execute(ref result, -_offsetDist);
 
             List<OpenTK.Vector2d> offsetPolygon = new List<OpenTK.Vector2d>();
             //cleanse offsetted polygon by removing unnecessary vertices

@@ -5,6 +5,7 @@ using System.Linq;
 using System.IO;
 using OpenTK;
 using Tektosyne.Geometry;
+using Subdivision = ZalmeVan.Geometry.ReversedRTree.Subdivision;
 
 using Vector2d = OpenTK.Vector2d;
 using System.Security.Cryptography;
@@ -93,7 +94,7 @@ namespace ZalmeVan.Geometry.PlotGeneration
 
         private System.Random rand = new System.Random(RandomNumberGenerator.Create().GetHashCode());
 
-        public List<Line2D> boundaryEdges { get; set; }
+        public List<Line2D> boundaryEdges { get; set; } = new List<Line2D>();
 
         private double rotationEpsilon = 0.01;
 

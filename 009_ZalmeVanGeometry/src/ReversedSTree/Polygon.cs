@@ -95,8 +95,8 @@ namespace ZalmeVan.Geometry.ReversedSTree
             Line2DIntersection intersection = new Line2DIntersection();
             double extensionSize = 50;
 
-            Vector2d startDir = _line.DirectionVectorEnd2Start;
-            Vector2d endDir = _line.DirectionVectorStart2End;
+            Vector2d startDir = _line.DirectionVectorEndStart;
+            Vector2d endDir = _line.DirectionVectorStartEnd;
 
             Vector2d start = new Vector2d(_line.Start.X + (startDir.X * extensionSize), _line.Start.Y + (startDir.Y * extensionSize));
             Vector2d end = new Vector2d(_line.End.X + (endDir.X * extensionSize), _line.End.Y + (endDir.Y * extensionSize));
@@ -870,7 +870,9 @@ namespace ZalmeVan.Geometry.ReversedSTree
 
             paths.Clear();
             paths.Add(c);
-            paths.Add(solutions[0]);
+            cpr.Clear();
+            cpr.AddPaths(paths, PolyType.ptSubject, true);
+            cpr.AddPath(s, PolyType.ptClip, true);
             cpr.Execute(ClipType.ctDifference, difference);
 
             Polygon returnPoly;
@@ -937,7 +939,10 @@ namespace ZalmeVan.Geometry.ReversedSTree
                 paths.Add(intPoints);
             }
 
-            List<List<IntPoint>> s = Clipper.OffsetPaths(paths, -_offsetDist, JoinType.jtMiter, EndType_.etClosed, 5);
+            List<List<IntPoint>> s = new List<List<IntPoint>>();
+            ClipperOffset sOffset = new ClipperOffset(5);
+            sOffset.AddPaths(paths, JoinType.jtMiter, EndType.etClosedPolygon);
+            sOffset.Execute(ref s, -_offsetDist);
             List<Vector2d> ptsInPolygon = new List<Vector2d>();
             for (int j = 0; j < s.Count; j++)
             {
@@ -989,7 +994,10 @@ namespace ZalmeVan.Geometry.ReversedSTree
                     intPoints.Add(new IntPoint((long)_polygons[i].Vertices[j].X, (long)_polygons[i].Vertices[j].Y));
                 }
 
-                List<List<IntPoint>> offsetPts = Clipper.OffsetPaths(new List<List<IntPoint>> { intPoints }, -_offsetDist, JoinType.jtMiter, EndType_.etClosed, 5);
+                List<List<IntPoint>> offsetPts = new List<List<IntPoint>>();
+                ClipperOffset offsetPtsOffset = new ClipperOffset(5);
+                offsetPtsOffset.AddPaths(new List<List<IntPoint>> { intPoints }, JoinType.jtMiter, EndType.etClosedPolygon);
+                offsetPtsOffset.Execute(ref offsetPts, -_offsetDist);
                 List<IntPoint> polyOut = new List<IntPoint>();
                 if (offsetPts.Count > 0)
                 {
@@ -1046,7 +1054,10 @@ namespace ZalmeVan.Geometry.ReversedSTree
             }
             paths.Add(intPoints);
 
-            List<List<IntPoint>> s = Clipper.OffsetPaths(paths, -_offsetDist, JoinType.jtMiter, EndType_.etClosed, 5);
+            List<List<IntPoint>> s = new List<List<IntPoint>>();
+            ClipperOffset sOffset = new ClipperOffset(5);
+            sOffset.AddPaths(paths, JoinType.jtMiter, EndType.etClosedPolygon);
+            sOffset.Execute(ref s, -_offsetDist);
             List<Vector2d> ptsInPolygon = new List<Vector2d>();
             for (int j = 0; j < s.Count; j++)
             {

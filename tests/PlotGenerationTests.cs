@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using OpenTK;
+using Xunit;
+using Xunit.Abstractions;
+using ZalmeVan.Geometry;
+using ZalmeVan.Geometry.PlotGeneration;
+using ZalmeVan.Geometry.ReversedRTree;
+using Plot = ZalmeVan.Geometry.PlotGeneration.Polygon;
+using Reversed = ZalmeVan.Geometry.ReversedSTree.Polygon;
+
+namespace ZalmeVan.Tests
+{
+    public class PlotGenerationTests
+    {
+        readonly ITestOutputHelper output;
+        public PlotGenerationTests(ITestOutputHelper output) { this.output = output; }
+
+        static Vector2d[] Rectangle(double x0, double y0, double x1, double y1) =>
+            new[] { new Vector2d(x0, y0), new Vector2d(x1, y0), new Vector2d(x1, y1), new Vector2d(x0, y1) };
+
+        [Fact]
+        public void STreeTilesABlockWithParcelsUnderTheMaximumArea()
+        {
+            var block = Subdivision.FromPolygons(new List<Vector2d[]> { Rectangle(0, 0, 100, 60) }, 0);
+            var tree = new STree(block, 1000);
+            foreach (var p in tree.Polygons) output.WriteLine(string.Join(" ", p.Vertices) + " area " + p.GetArea());
+            Assert.True(tree.Polygons.Count > 1);
+            double region = tree.Regions.Sum(r => r.GetArea());
+            Assert.Equal(region, tree.Polygons.Sum(p => p.GetArea()), 3);
+            Assert.All(tree.Polygons, p => Assert.True(p.GetArea() <= 1000));
+        }
+    
+        [Fact]
+        public void PlotGenerationPolygonCutsOffsetsClipsAndMoves()
+        {
+            var square = new Plot(Rectangle(0, 0, 10, 10));
+            Assert.Equal(100, square.GetArea(), 9);
+
+            Line2D[] sections;
+            Line2D cut = square.IntersectsWith(new Line2D(5, -5, 5, 15), out sections);
+            Assert.Equal(10, cut.Length, 3);
+            var halves = square.CalculateSplitPolygons(sections);
+            Assert.Equal(2, halves.Length);
+            Assert.All(halves, h => Assert.Equal(50, h.GetArea(), 1));
+
+            Assert.Equal(36, Plot.OffsetPolygons(square, 2).GetArea(), 9);
+            Assert.Equal(36, Plot.OffsetPolygons(new[] { square }, 2)[0].GetArea(), 9);
+            Assert.Equal(36, Plot.OffsetPolygons2(new[] { square }, 2)[0].GetArea(), 9);
+
+            Assert.Equal(75, Plot.ClipPolygons(square, new Plot(Rectangle(5, 5, 15, 15))).GetArea(), 9);
+
+            var moved = new Plot(Rectangle(20, 20, 24, 24));
+            moved.MoveTo(new Line2D(0, -10, 10, -10));
+            Assert.Equal(16, moved.GetArea(), 9);
+            Assert.Contains(moved.Edges, e => Math.Abs(e.Start.Y + 10) < 1e-9 && Math.Abs(e.End.Y + 10) < 1e-9);
+        }
+
+        [Fact]
+        public void ReversedSTreePolygonCutsOffsetsClipsAndMoves()
+        {
+            var square = new Reversed(Rectangle(0, 0, 10, 10));
+            Assert.Equal(100, square.GetArea(), 9);
+
+            Line2D[] sections;
+            Line2D cut = square.IntersectsWith(new Line2D(5, -5, 5, 15), out sections);
+            Assert.Equal(10, cut.Length, 3);
+            var halves = square.CalculateSplitPolygons(sections);
+            Assert.Equal(2, halves.Length);
+            Assert.All(halves, h => Assert.Equal(50, h.GetArea(), 1));
+
+            Assert.Equal(36, Reversed.OffsetPolygons(square, 2).GetArea(), 9);
+            Assert.Equal(36, Reversed.OffsetPolygons(new[] { square }, 2)[0].GetArea(), 9);
+            Assert.Equal(36, Reversed.OffsetPolygons2(new[] { square }, 2)[0].GetArea(), 9);
+
+            Assert.Equal(75, Reversed.ClipPolygons(square, new Reversed(Rectangle(5, 5, 15, 15))).GetArea(), 9);
+
+            var moved = new Reversed(Rectangle(20, 20, 24, 24));
+            moved.MoveTo(new Line2D(0, -10, 10, -10));
+            Assert.Equal(16, moved.GetArea(), 9);
+            Assert.Contains(moved.Edges, e => Math.Abs(e.Start.Y + 10) < 1e-9 && Math.Abs(e.End.Y + 10) < 1e-9);
+        }
+    }
+}
