@@ -308,11 +308,6 @@ internal unsafe partial class Module1
   {
   }
 
-  internal static float InfiniteCost()
-  {
-    return float.MaxValue;
-  }
-
   internal static uint InterlockedIncrement(uint* Addend)
   {
     return (uint)InterlockedIncrement((int*)Addend);
@@ -375,13 +370,6 @@ internal unsafe partial class Module1
     return cost;
   }
 
-  internal static double ComputeDistance(Graph* graph, NodePosition* first, NodePosition* second)
-  {
-    double dy = *(double*)((byte*)first + PositionYOffset) - *(double*)((byte*)second + PositionYOffset);
-    double dx = *(double*)((byte*)first + PositionXOffset) - *(double*)((byte*)second + PositionXOffset);
-    return Math.Sqrt(dx * dx + dy * dy);
-  }
-
   internal static void ComputeAllPairsParallel(Graph* graph, Graph.ComputeType type, float max_path_length)
   {
     *(Graph.ComputeType*)((byte*)graph + GraphComputeTypeOffset) = type;
@@ -410,77 +398,6 @@ internal unsafe partial class Module1
     __vcomp_fork(1, 8, (void*)(delegate*<void>)&bnx, threadCount, nextNodes, distances, infinity, nodeCount, type, max_path_length, graph);
   }
 
-  internal static void ComputeShortestPaths(Graph* graph)
-  {
-    *(Graph.ComputeType*)((byte*)graph + GraphComputeTypeOffset) = Graph.ComputeType.Cpu;
-    int nodeCount = (int)(*(Node***)((byte*)graph + VectorLastOffset) - *(Node***)graph);
-    int* nextNodes = *(int**)((byte*)graph + GraphNextNodesOffset);
-    float* distances = *(float**)((byte*)graph + GraphDistancesOffset);
-    for (int k = 0; k < nodeCount; k++)
-    {
-      for (int i = 0; i < nodeCount; i++)
-      {
-        float viaCost = distances[i * nodeCount + k];
-        if (viaCost != float.MaxValue)
-        {
-          for (int j = 0; j < nodeCount; j++)
-          {
-            double candidate = (double)distances[k * nodeCount + j] + (double)viaCost;
-            if (candidate < distances[i * nodeCount + j])
-            {
-              distances[i * nodeCount + j] = (float)candidate;
-              nextNodes[i * nodeCount + j] = k;
-            }
-          }
-        }
-      }
-    }
-  }
-
-  [return: MarshalAs(UnmanagedType.U1)]
-  internal static bool RelaxPaths(Graph* graph)
-  {
-    *(Graph.ComputeType*)((byte*)graph + GraphComputeTypeOffset) = Graph.ComputeType.Cpu;
-    uint nodeCount = (uint)(*(Node***)((byte*)graph + VectorLastOffset) - *(Node***)graph);
-    bool changed = false;
-    float* distances = *(float**)((byte*)graph + GraphDistancesOffset);
-    int* nextNodes = *(int**)((byte*)graph + GraphNextNodesOffset);
-    for (int k = 0; k < (int)nodeCount; k++)
-    {
-      for (uint i = 0u; i < nodeCount; i++)
-      {
-        if (k == (int)i)
-        {
-          continue;
-        }
-        for (uint j = 0u; j < nodeCount; j++)
-        {
-          if (j == i || k == (int)j)
-          {
-            continue;
-          }
-          float toTarget = distances[(uint)k * nodeCount + j];
-          if (toTarget == float.MaxValue)
-          {
-            continue;
-          }
-          float toVia = distances[i * nodeCount + (uint)k];
-          if (toVia == float.MaxValue)
-          {
-            continue;
-          }
-          float candidate = (float)((double)toVia + (double)toTarget);
-          if (candidate < distances[i * nodeCount + j])
-          {
-            distances[i * nodeCount + j] = candidate;
-            nextNodes[i * nodeCount + j] = k;
-            changed = true;
-          }
-        }
-      }
-    }
-    return changed;
-  }
 
   internal static void GetShortestPath(Graph* graph, Node* pFrom, Node* pTo, std.GraphEdgeAllocator* result)
   {

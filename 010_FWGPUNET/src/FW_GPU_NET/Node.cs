@@ -310,14 +310,14 @@ namespace FW_GPU_NET {
 		/// </summary>
 		/// <param name="pNode"></param>
 		public NodeBetweenness(Node pNode) {
-			Graph2.NodeBetweenness* ptr = (Graph2.NodeBetweenness*)Module1.@new(12u);
+			Graph2.NodeBetweenness* ptr = (Graph2.NodeBetweenness*)Module1.@new(16u);
 			bool constructed = false;
 			Graph2.NodeBetweenness* betweenness;
 			try {
 				if (ptr != null) {
 					*(Graph2.Node**)ptr = pNode.GetBaseNode();
-					*((int*)ptr + 1) = 0;
 					*((int*)ptr + 2) = 0;
+					*((int*)ptr + 3) = 0;
 				}
 				betweenness = ptr;
 				constructed = true;
@@ -342,7 +342,7 @@ namespace FW_GPU_NET {
 		/// </summary>
 		public uint UsedCount {
 			get {
-				return (uint)(*(int*)((int*)this.m_pNode + 1));
+				return (uint)(*(int*)((int*)this.m_pNode + 2));
 			}
 		}
 
@@ -351,7 +351,7 @@ namespace FW_GPU_NET {
 		/// </summary>
 		public uint UsedStepSum {
 			get {
-				return (uint)(*(int*)((int*)this.m_pNode + 2));
+				return (uint)(*(int*)((int*)this.m_pNode + 3));
 			}
 		}
 
