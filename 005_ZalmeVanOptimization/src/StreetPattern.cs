@@ -9,6 +9,7 @@ using QuickGraph;
 using OpenTK;
 using System.Diagnostics;
 using Tektosyne;
+using ZalmeVan.UrbanPattern;
 
 namespace ZalmeVan.Optimization
 {
@@ -1222,9 +1223,9 @@ namespace ZalmeVan.Optimization
             int it = 0;
             while (changed & it < 10){
                 it++;
-                int changedPtCnt = 0;
-                bool changedLine = false;
-                bool changedLines = false;
+                int changedPtCnt = CleanNearPointsToPoints() ? 1 : 0;
+                bool changedLine = CleanNearPointsToLine();
+                bool changedLines = CleanNearLinesToLine();
 
                 if (changedPtCnt + (changedLine ? 1 : 0) + (changedLines ? 1 : 0) != 0){
                     changed = true;

@@ -180,7 +180,7 @@ namespace ZalmeVan.Optimization
                         var newEdge = edge.Source == node
                             ? new UndirectedEdge<Vector2d>(current, edge.Target)
                             : new UndirectedEdge<Vector2d>(edge.Source, current);
-                        if (DoSnap(newEdge.Source, newEdge.Target)) continue;
+                        if (DoSnap(newEdge.Source, newEdge.Target) || graph.ContainsEdge(newEdge.Source, newEdge.Target) || graph.ContainsEdge(newEdge.Target, newEdge.Source)) continue;
                         graph.AddEdge(newEdge);
                     }
                     graph.RemoveVertex(node);

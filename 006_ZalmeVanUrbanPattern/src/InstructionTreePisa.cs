@@ -1,5 +1,5 @@
 /*
- * Encodes a street layout as an InstructionNode list linked by ParentIndex, serving as a
+ * Encodes a street layout as an InstructionNodeAbsolute list linked by ParentIndex, serving as a
  * chromosome for the PISA-based multi-objective base class. Seeds inside the border's bounding box
  * start TreeDepth generations of random segments. Mutation rewrites angles, lengths or
  * connectivity, and crossover exchanges renumbered subtrees with another instance.
@@ -10,6 +10,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using OpenTK;
 using QuickGraph;
 using Tektosyne.Geometry;
 using ZalmeVan.Geometry;
@@ -23,15 +24,15 @@ namespace ZalmeVan.UrbanPattern
     {
         #region properties
 
-        public Vector2D Origin { get; set; }
+        public Vector2d Origin { get; set; }
 
         
 
         public ShortestPath ShortestPathes { get; set; }
 
-        public UndirectedGraph<Vector2D, UndirectedEdge<Vector2D>> InitalNetwork { get; set; }
+        public UndirectedGraph<Vector2d, UndirectedEdge<Vector2d>> InitalNetwork { get; set; }
 
-        public UndirectedGraph<Vector2D, UndirectedEdge<Vector2D>> Network { get; set; }
+        public UndirectedGraph<Vector2d, UndirectedEdge<Vector2d>> Network { get; set; }
 
         /// <summary>
         /// Stores the result only when its runtime type is exactly ShortestPath; other types,
@@ -51,7 +52,7 @@ namespace ZalmeVan.UrbanPattern
         /// Seeds have ParentIndex -1, and every other node points at its parent's Index, which
         /// stops matching list position once crossover renumbers branches.
         /// </summary>
-        public List<InstructionNode> Nodes { get; private set; }
+        public List<InstructionNodeAbsolute> Nodes { get; private set; }
 
         /// <summary>
         /// Largest Index in Nodes, starting from 0, so an empty tree gives 0; crossover uses it as
@@ -62,7 +63,7 @@ namespace ZalmeVan.UrbanPattern
             get
             {
                 long heighestIdx = 0;
-                foreach (InstructionNode node in Nodes)
+                foreach (InstructionNodeAbsolute node in Nodes)
                     if (node.Index > heighestIdx)
                         heighestIdx = node.Index;
                 return heighestIdx;
@@ -89,7 +90,7 @@ namespace ZalmeVan.UrbanPattern
         /// <summary>
         /// constructor
         /// </summary>
-        public InstructionTreePisa(int treeDepth, UndirectedGraph<Vector2D, UndirectedEdge<Vector2D>> iniNet, Poly2D border, int identity = -1)
+        public InstructionTreePisa(int treeDepth, UndirectedGraph<Vector2d, UndirectedEdge<Vector2d>> iniNet, Poly2D border, int identity = -1)
         {
             Border = border;
             TreeDepth = treeDepth;
@@ -105,19 +106,19 @@ namespace ZalmeVan.UrbanPattern
         /// </summary>
         public InstructionTreePisa(InstructionTreePisa source)
         {
-            // Nodes are rebuilt through InstructionNode's copy constructor, so later edits to the
+            // Nodes are rebuilt through InstructionNodeAbsolute's copy constructor, so later edits to the
             // copy leave the source's node objects untouched.
-            Nodes = new List<InstructionNode>();
-            foreach (InstructionNode node in source.Nodes)
+            Nodes = new List<InstructionNodeAbsolute>();
+            foreach (InstructionNodeAbsolute node in source.Nodes)
             {
-                InstructionNode sNode = new InstructionNode(node);
+                InstructionNodeAbsolute sNode = new InstructionNodeAbsolute(node);
                 Nodes.Add(sNode);
             }
 
             // Border and Origin are new instances, while the shortest-path result and both graphs
             // stay shared with the source.
             Border = new Poly2D(source.Border);
-            Origin = new Vector2D(source.Origin);
+            Origin = source.Origin;
             MaxSize = source.MaxSize;
             ShortestPathes = source.ShortestPathes;
             Network = source.Network;
@@ -143,22 +144,22 @@ namespace ZalmeVan.UrbanPattern
         public void Initialize()
         {
             // Resets the node list, so Generate replaces the whole tree.
-            Nodes = new List<InstructionNode>();
-            Origin = new Vector2D(0, 0);
-            List<InstructionNode> parents = new List<InstructionNode>();
+            Nodes = new List<InstructionNodeAbsolute>();
+            Origin = new Vector2d(0, 0);
+            List<InstructionNodeAbsolute> parents = new List<InstructionNodeAbsolute>();
 
 
             int index = 0;
-            foreach (Vector2D startEdge in InitalNetwork.Vertices)
+            foreach (Vector2d startEdge in InitalNetwork.Vertices)
             {
                 // Seeds pass a bounding-box test and are numbered in the order the initial network
                 // enumerates its vertices.
                 if (TestSeedNode(startEdge))
                 {
-                    InstructionNode startNode = new InstructionNode(index);
+                    InstructionNodeAbsolute startNode = new InstructionNodeAbsolute(index);
                     index++;
-                    Vector2D sourceNode = new Vector2D(startEdge.X - 0, startEdge.Y - 0);
-                    startNode.Position = sourceNode.ToPointD();
+                    Vector2d sourceNode = new Vector2d(startEdge.X - 0, startEdge.Y - 0);
+                    startNode.Position = sourceNode;
                     // Angle and Length hold the seed's polar coordinates about (0, 0); for
                     // example, a vertex at (6, 8) gets Length 10.
                     GeoAlgorithms2D.CartesianToPolar(sourceNode, out float sAngle, out float sDistance);
@@ -177,7 +178,7 @@ namespace ZalmeVan.UrbanPattern
             CreateTree(parents, TreeDepth);
         }
 
-        private bool TestSeedNode(Vector2D node)
+        private bool TestSeedNode(Vector2d node)
         {
             // Axis-aligned test only: a point inside the box but outside a non-rectangular border
             // still passes, and so do points on the box edge.
@@ -213,7 +214,7 @@ namespace ZalmeVan.UrbanPattern
         /// </summary>
         /// <param name="parents">the parent branch</param>
         /// <param name="repetitions">coverage steps</param>
-        public void CreateTree(List<InstructionNode> parents, int repetitions)
+        public void CreateTree(List<InstructionNodeAbsolute> parents, int repetitions)
         {
             // On each call, all four ranges come from ControlParameters and replace the field
             // values.
@@ -222,34 +223,34 @@ namespace ZalmeVan.UrbanPattern
             _minLength = ControlParameters.MinLength;
             _maxChilds = ControlParameters.MaxChilds;
 
-            List<InstructionNode> currentParents = new List<InstructionNode>();
+            List<InstructionNodeAbsolute> currentParents = new List<InstructionNodeAbsolute>();
             // Runs `repetitions` generations; with 5 seeds and repetitions 1, the tree gains 15
             // nodes.
             while (repetitions > 0)
             {
-                foreach (InstructionNode parent in parents)
+                foreach (InstructionNodeAbsolute parent in parents)
                 {
                     // Using Nodes.Count as Index keeps it equal to list position during growth.
                     // Subtracting AngleRange / 2 centres the angle, so 10 gives -5..4; the length
                     // runs from MinLength to MinLength + LengthRange - 1.
-                    InstructionNode node = new InstructionNode(Nodes.Count, rand.Next(_angleRange) - (_angleRange / 2), rand.Next(_lengthRange) + _minLength);
+                    InstructionNodeAbsolute node = new InstructionNodeAbsolute(Nodes.Count, Rnd.Next(_angleRange) - (_angleRange / 2), Rnd.Next(_lengthRange) + _minLength);
                     node.ParentIndex = parent.Index;
                     // Gives 2 to MaxChilds, since Next(MaxChilds - 1) returns 0 to MaxChilds - 2.
-                    node.MaxConnectivity = rand.Next(_maxChilds - 1) + 2;
+                    node.MaxConnectivity = Rnd.Next(_maxChilds - 1) + 2;
                     
-                    double testrand = rand.NextDouble();
+                    double testrand = Rnd.NextDouble();
                     Nodes.Add(node);
                     // Queues 1 to MaxChilds - 1 copies, which becomes the number of children in
                     // the next generation; children of the final generation's queue are never
                     // created.
-                    int loop = rand.Next(_maxChilds - 1) + 1;
+                    int loop = Rnd.Next(_maxChilds - 1) + 1;
                     for (int i = 0; i < loop; i++)
                         currentParents.Add(node);
                 }
                 // The queued nodes become the next generation's parents, and a fresh queue starts.
-                parents = new List<InstructionNode>();
+                parents = new List<InstructionNodeAbsolute>();
                 parents.AddRange(currentParents);
-                currentParents = new List<InstructionNode>();
+                currentParents = new List<InstructionNodeAbsolute>();
                 repetitions--;
             }
 
@@ -258,16 +259,16 @@ namespace ZalmeVan.UrbanPattern
         /// <summary>
         /// find all nodes that are connected to a parent node (recuurence)
         /// </summary>
-        public List<InstructionNode> FindBranch(List<InstructionNode> branchNodes, long parIdx)
+        public List<InstructionNodeAbsolute> FindBranch(List<InstructionNodeAbsolute> branchNodes, long parIdx)
         {
             // Recursively collects all descendants of parIdx, excluding parIdx itself, into the
             // list passed in, which is also returned; ParentIndex cycles would recurse without
             // end.
-            List<InstructionNode> parents = Nodes.FindAll(InstructionNode => InstructionNode.ParentIndex == parIdx);
+            List<InstructionNodeAbsolute> parents = Nodes.FindAll(InstructionNodeAbsolute => InstructionNodeAbsolute.ParentIndex == parIdx);
             if (parents.Count > 0)
             {
                 branchNodes.AddRange(parents);
-                foreach (InstructionNode parent in parents)
+                foreach (InstructionNodeAbsolute parent in parents)
                     FindBranch(branchNodes, parent.Index);
             }
             return branchNodes;
@@ -276,13 +277,13 @@ namespace ZalmeVan.UrbanPattern
         /// <summary>
         /// create streetPattern
         /// </summary>
-        public UndirectedGraph<Vector2D, UndirectedEdge<Vector2D>> CreateStreetNetwork()
+        public UndirectedGraph<Vector2d, UndirectedEdge<Vector2d>> CreateStreetNetwork()
         {
             // The pattern starts from the border; GrowStreetPatternNew then receives this tree and
             // the initial network, and CleanUp runs after growth, before QGraph is returned.
             StreetPattern StreetPattern = new StreetPattern(Border);
             Subdivision subdiv = new Subdivision();
-            foreach (UndirectedEdge<Vector2D> edge in InitalNetwork.Edges)
+            foreach (UndirectedEdge<Vector2d> edge in InitalNetwork.Edges)
                 subdiv.AddEdge(edge.Source.ToPointD(), edge.Target.ToPointD());
             StreetPattern.GrowStreetPatternNew(this, InitalNetwork);
             StreetPattern.CleanUp();
@@ -310,29 +311,29 @@ namespace ZalmeVan.UrbanPattern
         public override void Mutate()
         {
             // Candidates are nodes with ParentIndex up to TreeDepth, seeds included.
-            List<InstructionNode> nodes = Nodes.FindAll(InstructionNode => InstructionNode.ParentIndex <= TreeDepth);
+            List<InstructionNodeAbsolute> nodes = Nodes.FindAll(InstructionNodeAbsolute => InstructionNodeAbsolute.ParentIndex <= TreeDepth);
             // Takes 5% of the candidates, rounded up: 21 candidates give 2 mutations.
             int mutationCount = Convert.ToInt16(Math.Ceiling(nodes.Count * 0.05));
 
             // The draw is made once, so every mutation in a call changes the same attribute: angle
             // with probability 0.25, length 0.25, connectivity 0.5.
-            double mutatetype = rand.NextDouble();
+            double mutatetype = Rnd.NextDouble();
 
             for (int i = 0; i < mutationCount; i++)
             {
                 // Picks from list position 2 onward, and repeats are possible.
-                InstructionNode node = nodes[rand.Next(nodes.Count - 2) + 2];
+                InstructionNodeAbsolute node = nodes[Rnd.Next(nodes.Count - 2) + 2];
                 if (mutatetype < 0.25)
                 {
-                    node.Angle = rand.Next(_angleRange) - (_angleRange / 2);
+                    node.Angle = Rnd.Next(_angleRange) - (_angleRange / 2);
                 }
                 else if (mutatetype < 0.5)
                 {
-                    node.Length = rand.Next(_lengthRange) + _minLength;
+                    node.Length = Rnd.Next(_lengthRange) + _minLength;
                 }
                 else
                 {
-                    node.MaxConnectivity = rand.Next(_maxChilds - 1) + 2;
+                    node.MaxConnectivity = Rnd.Next(_maxChilds - 1) + 2;
                 }
 
             }
@@ -351,37 +352,37 @@ namespace ZalmeVan.UrbanPattern
 
             if (p != null)
             {
-                List<InstructionNode> nodes = Nodes.FindAll(InstructionNode => InstructionNode.ParentIndex < TreeDepth);
+                List<InstructionNodeAbsolute> nodes = Nodes.FindAll(InstructionNodeAbsolute => InstructionNodeAbsolute.ParentIndex < TreeDepth);
                 if (nodes.Count < 4)
                     return;
                 // Picks position 3 or later; a tree with fewer than four candidates is left as it
                 // is.
-                int n = rand.Next(nodes.Count - 3) + 3;
-                InstructionNode nRoot = nodes[n];
+                int n = Rnd.Next(nodes.Count - 3) + 3;
+                InstructionNodeAbsolute nRoot = nodes[n];
                 long oldRootIdx = nRoot.ParentIndex;
-                List<InstructionNode> oldBranch = new List<InstructionNode>();
+                List<InstructionNodeAbsolute> oldBranch = new List<InstructionNodeAbsolute>();
                 // Collects the descendants first, then appends the chosen root.
                 oldBranch = FindBranch(oldBranch, nRoot.Index);
                 oldBranch.Add(nRoot);
 
-                List<InstructionNode> pNodes = p.Nodes.FindAll(InstructionNode => InstructionNode.ParentIndex < p.TreeDepth);
+                List<InstructionNodeAbsolute> pNodes = p.Nodes.FindAll(InstructionNodeAbsolute => InstructionNodeAbsolute.ParentIndex < p.TreeDepth);
                 if (pNodes.Count < 4)
                     return;
-                int pn = rand.Next(pNodes.Count - 3) + 3;
-                InstructionNode pRootNode = pNodes[pn];
+                int pn = Rnd.Next(pNodes.Count - 3) + 3;
+                InstructionNodeAbsolute pRootNode = pNodes[pn];
                 long pNewParentIdx = pRootNode.ParentIndex;
-                List<InstructionNode> newBranch = new List<InstructionNode>();
+                List<InstructionNodeAbsolute> newBranch = new List<InstructionNodeAbsolute>();
                 newBranch = p.FindBranch(newBranch, pRootNode.Index);
                 newBranch.Add(pRootNode);
 
                 // Both branches leave their lists before renumbering, so HighestIdx reflects only
                 // the remaining nodes.
-                foreach (InstructionNode node in oldBranch)
+                foreach (InstructionNodeAbsolute node in oldBranch)
                     if (Nodes.Contains(node))
                         Nodes.Remove(node);
 
 
-                foreach (InstructionNode node in newBranch)
+                foreach (InstructionNodeAbsolute node in newBranch)
                     if (p.Nodes.Contains(node))
                         p.Nodes.Remove(node);
 
@@ -390,7 +391,7 @@ namespace ZalmeVan.UrbanPattern
                 // parent 9 becomes 92 with parent 89, so internal links survive and cannot collide
                 // with existing indices.
                 long idxOffset = HighestIdx;
-                foreach (InstructionNode node in newBranch)
+                foreach (InstructionNodeAbsolute node in newBranch)
                 {
                     long nIdx = node.Index + idxOffset;
                     node.Index = nIdx;
@@ -403,7 +404,7 @@ namespace ZalmeVan.UrbanPattern
 
                 // Mirror step for the partner, offset by the partner's own remaining maximum.
                 long pidxOffset = p.HighestIdx;
-                foreach (InstructionNode node in oldBranch)
+                foreach (InstructionNodeAbsolute node in oldBranch)
                 {
                     long pnIdx = node.Index + pidxOffset;
                     node.Index = pnIdx;
@@ -421,6 +422,6 @@ namespace ZalmeVan.UrbanPattern
         /// <summary>
         /// genetic algorithm random number generator
         /// </summary>
-        protected static AForge.ThreadSafeRandom rand = new AForge.ThreadSafeRandom();
+        public static Random Rnd = new Random();
     }
 }

@@ -33,6 +33,9 @@ namespace ZalmeVan.Geometry
 
         public double Length => Vector.Length;
 
+        /// <summary>The middle of the segment.</summary>
+        public Vector2d Center => (Start + End) / 2;
+
         /// <summary>The direction of the line, in (−π, π].</summary>
         public double Angle => Math.Atan2(End.Y - Start.Y, End.X - Start.X);
 

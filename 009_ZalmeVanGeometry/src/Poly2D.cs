@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using NetTopologySuite.Geometries;
+using NetTopologySuite.Operation.Buffer;
 using OpenTK;
 
 namespace ZalmeVan.Geometry
@@ -14,10 +16,53 @@ namespace ZalmeVan.Geometry
             PointsFirstLoop = points;
         }
 
+        public Poly2D(Poly2D source) : this((Vector2d[])source.PointsFirstLoop.Clone())
+        {
+        }
+
         /// <summary>The points of the polygon's outline, in order.</summary>
         public Vector2d[] PointsFirstLoop { get; protected set; }
 
         /// <summary>The edges of the closed outline, from each point to the next.</summary>
         public List<Line2D> Edges => GeoAlgorithms2D.ConnectPoints(true, PointsFirstLoop).ToList();
+
+        public double Left => PointsFirstLoop.Min(p => p.X);
+        public double Right => PointsFirstLoop.Max(p => p.X);
+        public double Bottom => PointsFirstLoop.Min(p => p.Y);
+        public double Top => PointsFirstLoop.Max(p => p.Y);
+
+        public Poly2D Clone()
+        {
+            return new Poly2D(this);
+        }
+
+        /// <summary>True when q lies inside the outline or on it.</summary>
+        public bool ContainsPoint(Vector2d q)
+        {
+            bool inside = false;
+            Vector2d[] p = PointsFirstLoop;
+            for (int i = 0, j = p.Length - 1; i < p.Length; j = i++)
+            {
+                if (new Line2D(p[j], p[i]).DistanceToPoint(q) < 1e-9)
+                    return true;
+                if ((p[i].Y > q.Y) != (p[j].Y > q.Y) && q.X < (p[j].X - p[i].X) * (q.Y - p[i].Y) / (p[j].Y - p[i].Y) + p[i].X)
+                    inside = !inside;
+            }
+            return inside;
+        }
+
+        /// <summary>Moves the outline outwards by distance (inwards when it is negative), with mitred corners.</summary>
+        public void Offset(double distance)
+        {
+            var factory = new GeometryFactory();
+            var polygon = factory.CreatePolygon(PointsFirstLoop.Concat(new[] { PointsFirstLoop[0] }).Select(v => new Coordinate(v.X, v.Y)).ToArray());
+            var grown = polygon.Buffer(distance, new BufferParameters { JoinStyle = NetTopologySuite.Operation.Buffer.JoinStyle.Mitre, MitreLimit = 10 }) as Polygon;
+            if (grown == null || grown.IsEmpty)
+                return;
+            Vector2d[] ring = grown.ExteriorRing.Coordinates.Take(grown.ExteriorRing.NumPoints - 1).Select(c => new Vector2d(c.X, c.Y)).ToArray();
+            if (Math.Sign(GeoAlgorithms2D.PolygonArea(ring)) != Math.Sign(GeoAlgorithms2D.PolygonArea(PointsFirstLoop)))
+                Array.Reverse(ring);
+            PointsFirstLoop = ring;
+        }
     }
 }
