@@ -126,6 +126,7 @@ namespace ZalmeVan.Optimization
         private float[] FullDijkstra(List<Tuple<int, float>>[] graph, Vector2d[] nodes, int start)
         {
             var distance = new float[nodes.Length];
+            for (var i = 0; i < distance.Length; i++) distance[i] = float.PositiveInfinity;
             var itemLookup = new Dictionary<int, PriorityQueue<Tuple<int, float>>.Item>();
             var visitedLookup = new bool[nodes.Length];
             var queue = new PriorityQueue<Tuple<int, float>>((a, b) => a.Item2.CompareTo(b.Item2), null);

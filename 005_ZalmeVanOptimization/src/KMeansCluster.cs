@@ -31,11 +31,11 @@ namespace ZalmeVan.Optimization
                 parameters = new Parameters();
             }
 
-            // Progress share per try: with the default 10 tries each try is worth 100 / 9 ≈ 11.1
+            // Progress share per try: with the default 10 tries each try is worth 100 / 10 = 10
             // percent; with one try or fewer the divisor becomes 1, which avoids dividing by zero.
-            double percent = 100.0 / (parameters.Tries <= 1 ? 1 : parameters.Tries - 1);
+            double percent = 100.0 / (parameters.Tries <= 1 ? 1 : parameters.Tries);
 
-            // Share of one try spread over its iterations, e.g. 11.1 / 10 ≈ 1.1 percent.
+            // Share of one try spread over its iterations, e.g. 10 / 10 = 1 percent.
             double iterationsPercent = percent / parameters.Iterations;
 
             double initialClusterCost = double.PositiveInfinity;

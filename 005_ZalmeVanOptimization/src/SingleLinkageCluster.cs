@@ -39,6 +39,7 @@ namespace ZalmeVan.Optimization
                 // inside vertex; edges inside the cluster are then filtered out.
                 var nearestEdge = last.SelectMany(lastVertex => graph.AdjacentEdges(lastVertex).Select(edge => new Tuple<Vector2d, Vector2d>(lastVertex, edge.Source == lastVertex ? edge.Target : edge.Source)))
                                           .Where(edge => !(vectorToCluster[edge.Item2] == last))
+                                          .OrderBy(edge => lastClusterList.Count > 1 && vectorToCluster[edge.Item2] == lastClusterList[lastClusterList.Count - 2] ? 0 : 1)
                                           .MinBy(edge => (edge.Item1 - edge.Item2).Length);
                 ClusterBase nearestCluster = vectorToCluster[nearestEdge.Item2];
 
