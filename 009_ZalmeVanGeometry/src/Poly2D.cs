@@ -11,17 +11,26 @@ namespace ZalmeVan.Geometry
     [Serializable]
     public class Poly2D
     {
-        public Poly2D(Vector2d[] points)
+        public Poly2D(params Vector2d[][] loops)
         {
-            PointsFirstLoop = points;
+            Points = loops;
         }
 
-        public Poly2D(Poly2D source) : this((Vector2d[])source.PointsFirstLoop.Clone())
+        public Poly2D(Poly2D source) : this(source.Points.Select(loop => (Vector2d[])loop.Clone()).ToArray())
         {
         }
+
+        /// <summary>The loops of the polygon: its outline first, then its holes.</summary>
+        public Vector2d[][] Points { get; set; }
 
         /// <summary>The points of the polygon's outline, in order.</summary>
-        public Vector2d[] PointsFirstLoop { get; protected set; }
+        public Vector2d[] PointsFirstLoop => Points[0];
+
+        /// <summary>The points of the outline, as the polygon's edges run through them.</summary>
+        public IEnumerable<Vector2d> EdgesV => PointsFirstLoop;
+
+        /// <summary>The area of the outline less its holes.</summary>
+        public double Area => Math.Abs(GeoAlgorithms2D.PolygonArea(PointsFirstLoop)) - Points.Skip(1).Sum(loop => Math.Abs(GeoAlgorithms2D.PolygonArea(loop)));
 
         /// <summary>The edges of the closed outline, from each point to the next.</summary>
         public List<Line2D> Edges => GeoAlgorithms2D.ConnectPoints(true, PointsFirstLoop).ToList();
@@ -51,18 +60,22 @@ namespace ZalmeVan.Geometry
             return inside;
         }
 
-        /// <summary>Moves the outline outwards by distance (inwards when it is negative), with mitred corners.</summary>
-        public void Offset(double distance)
+        /// <summary>
+        /// Moves the outline outwards by distance (inwards when it is negative), with mitred
+        /// corners; false, and no change, when nothing is left.
+        /// </summary>
+        public bool Offset(double distance)
         {
             var factory = new GeometryFactory();
             var polygon = factory.CreatePolygon(PointsFirstLoop.Concat(new[] { PointsFirstLoop[0] }).Select(v => new Coordinate(v.X, v.Y)).ToArray());
             var grown = polygon.Buffer(distance, new BufferParameters { JoinStyle = NetTopologySuite.Operation.Buffer.JoinStyle.Mitre, MitreLimit = 10 }) as Polygon;
             if (grown == null || grown.IsEmpty)
-                return;
+                return false;
             Vector2d[] ring = grown.ExteriorRing.Coordinates.Take(grown.ExteriorRing.NumPoints - 1).Select(c => new Vector2d(c.X, c.Y)).ToArray();
             if (Math.Sign(GeoAlgorithms2D.PolygonArea(ring)) != Math.Sign(GeoAlgorithms2D.PolygonArea(PointsFirstLoop)))
                 Array.Reverse(ring);
-            PointsFirstLoop = ring;
+            Points = new[] { ring };
+            return true;
         }
     }
 }

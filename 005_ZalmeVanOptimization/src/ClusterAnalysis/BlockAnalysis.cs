@@ -7,7 +7,6 @@ using QuickGraph;
 using System.Collections;
 using NetTopologySuite.IO;
 using NetTopologySuite.Geometries;
-using GeoAPI.Geometries;
 
 namespace ZalmeVan.Optimization.ClusterAnalysis
 {
@@ -60,8 +59,8 @@ namespace ZalmeVan.Optimization.ClusterAnalysis
 
         public List<Poly2D> GetBlocks(IEnumerable<UndirectedEdge<Vector2d>> edges)
         {
-            var materialList = new List<IGeometry>();
-            var wktR = new WKTReader((IGeometryFactory) new GeometryFactory());
+            var materialList = new List<NetTopologySuite.Geometries.Geometry>();
+            var wktR = new WKTReader(new GeometryFactory());
 
             foreach (var edge in edges.Select(e => new Line2D(e.Source, e.Target)))
             {
@@ -71,7 +70,7 @@ namespace ZalmeVan.Optimization.ClusterAnalysis
                     materialList.Add(wktR.Read(lineString.ToString()));
                 }          
             }
-            ICollection<IGeometry> result = GeoAlgorithms2D.Polygonize(GeoAlgorithms2D.Add_lines_to_graph(materialList));
+            ICollection<NetTopologySuite.Geometries.Geometry> result = GeoAlgorithms2D.Polygonize(GeoAlgorithms2D.Add_lines_to_graph(materialList));
             var returnList = new List<Poly2D>();
 
             foreach (var item in result)

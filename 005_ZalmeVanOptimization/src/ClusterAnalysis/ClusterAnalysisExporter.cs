@@ -159,7 +159,7 @@ namespace ZalmeVan.Optimization.ClusterAnalysis
         {
             return new Lazy<Tuple<MinMaxSum<double>, double>>(() =>
             {
-                var anglesPerVertex = clusters[clusterIndex].Select(p => graph.AdjacentEdges(p))
+                var anglesPerVertex = clusters[clusterIndex].Select(p => graph.AdjacentEdges(p).Select(e => e.Source == p ? e : new UndirectedEdge<Vector2d>(e.Target, e.Source)))
                     .Select(l =>
                     {
                         if (l.Count() < 2)

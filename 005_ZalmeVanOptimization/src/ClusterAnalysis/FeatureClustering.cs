@@ -19,7 +19,7 @@ namespace ZalmeVan.Optimization.ClusterAnalysis
 			// Use K-Means to cluster based on area and position
 			Vector2d[] nodes = graph.Vertices.ToArray();
 			double[][] features = CalculateFeatures(graph, nodes);
-			double[][] data = Tools.Standardize(Tools.Center(features, inPlace: false), inPlace: false);
+			double[][] data = Accord.Statistics.Tools.Standardize(Accord.Statistics.Tools.Center(features, inPlace: false), inPlace: false);
 			int[] labels = new KMeans(clusterCount).Compute(data);
 
 			return CreateConnectedClusters(graph, labels, nodes, minClusterSize);
