@@ -16,6 +16,34 @@ namespace ZalmeVan.Geometry
             return angle < 0 ? angle + 360 : angle;
         }
 
+        /// <summary>The area of the polygon, whichever way it turns.</summary>
+        public static double Area(List<Vector2d> points)
+        {
+            return Math.Abs(PolygonArea(points));
+        }
+
+        /// <summary>The area centroid of the polygon (the mean of its points when it has no area).</summary>
+        public static Vector2d Centroid(List<Vector2d> points)
+        {
+            double area = PolygonArea(points), cx = 0, cy = 0;
+            if (Math.Abs(area) < 1e-12)
+                return points.Aggregate(Vector2d.Zero, (sum, p) => sum + p) / Math.Max(1, points.Count);
+            for (int i = 0; i < points.Count; i++)
+            {
+                Vector2d a = points[i], b = points[(i + 1) % points.Count];
+                double cross = a.X * b.Y - b.X * a.Y;
+                cx += (a.X + b.X) * cross;
+                cy += (a.Y + b.Y) * cross;
+            }
+            return new Vector2d(cx / (6 * area), cy / (6 * area));
+        }
+
+        /// <summary>vector turned about center by angle (radians), counter-clockwise.</summary>
+        public static Vector2d RotateVector(double angle, Vector2d center, Vector2d vector)
+        {
+            return RotatePoint(center, vector, angle);
+        }
+
         /// <summary>The convex hull of the points, counter-clockwise.</summary>
         public static List<Vector2d> ConvexHullFromPoints(IEnumerable<Vector2d> points)
         {

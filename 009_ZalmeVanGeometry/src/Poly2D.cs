@@ -40,6 +40,27 @@ namespace ZalmeVan.Geometry
         public double Bottom => PointsFirstLoop.Min(p => p.Y);
         public double Top => PointsFirstLoop.Max(p => p.Y);
 
+        /// <summary>The centroid of the outline.</summary>
+        public Vector2d Center => GeoAlgorithms2D.Centroid(PointsFirstLoop.ToList());
+
+        /// <summary>Where the polygon stands (its center); setting it moves the whole polygon there.</summary>
+        public Vector2d Position
+        {
+            get { return Center; }
+            set
+            {
+                Vector2d move = value - Center;
+                Points = Points.Select(loop => loop.Select(p => p + move).ToArray()).ToArray();
+            }
+        }
+
+        /// <summary>Turns the polygon about its center by angle (radians), counter-clockwise.</summary>
+        public void Rotate(double angle)
+        {
+            Vector2d center = Center;
+            Points = Points.Select(loop => loop.Select(p => GeoAlgorithms2D.RotatePoint(center, p, angle)).ToArray()).ToArray();
+        }
+
         public Poly2D Clone()
         {
             return new Poly2D(this);
