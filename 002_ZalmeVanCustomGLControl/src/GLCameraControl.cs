@@ -6,6 +6,7 @@ using OpenTK.Graphics;
 using OpenTK.Graphics.OpenGL;
 using ZalmeVan.Geometry;
 using ZalmeVan.VisualObjects;
+using Vector2D = OpenTK.Vector2d;
 
 namespace ZalmeVan.CustomGLControl
 {
