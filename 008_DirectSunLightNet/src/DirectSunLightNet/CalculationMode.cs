@@ -1,0 +1,9 @@
+namespace DirectSunLightNet
+{
+    /// <summary>What CDirectSunLightNet calculates per position.</summary>
+    public enum CalculationMode
+    {
+        luminance_kcd_per_square_meter,
+        illuminance_klux
+    }
+}
