@@ -16,10 +16,6 @@ namespace ZalmeVan.Geometry
         public Vector2d Min { get; }
         public Vector2d Max { get; }
 
-        public double Width => Max.X - Min.X;
-        public double Height => Max.Y - Min.Y;
-        public Vector2d Center => (Min + Max) / 2;
-
         public Vector2d TopLeft => Min;
         public Vector2d TopRight => new Vector2d(Max.X, Min.Y);
         public Vector2d BottomLeft => new Vector2d(Min.X, Max.Y);

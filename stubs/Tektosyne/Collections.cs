@@ -29,12 +29,6 @@ namespace Tektosyne.Collections
             set => _items[index] = value;
         }
 
-        public T this[int row, int column]
-        {
-            get => _items[row * _dimensions[1] + column];
-            set => _items[row * _dimensions[1] + column] = value;
-        }
-
         public T[] ToArray() => (T[])_items.Clone();
     }
 }

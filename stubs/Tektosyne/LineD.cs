@@ -44,13 +44,6 @@ namespace Tektosyne.Geometry
             End = end;
         }
 
-        public LineD(double startX, double startY, double endX, double endY)
-            : this(new PointD(startX, startY), new PointD(endX, endY))
-        {
-        }
-
-        public double Length => (End - Start).Length;
-
         /// <summary>The foot of q on the infinite line through this segment.</summary>
         public PointD Intersect(PointD q)
         {

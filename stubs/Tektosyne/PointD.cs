@@ -5,7 +5,7 @@ namespace Tektosyne.Geometry
 {
     /// <summary>A point in the plane with double coordinates.</summary>
     [Serializable]
-    public struct PointD : IEquatable<PointD>
+    public readonly struct PointD : IEquatable<PointD>
     {
         public readonly double X;
         public readonly double Y;
@@ -17,8 +17,6 @@ namespace Tektosyne.Geometry
         }
 
         public double Length => Math.Sqrt(X * X + Y * Y);
-
-        public double Angle => Math.Atan2(Y, X);
 
         /// <summary>The angle at this point from a to b, in (-π, π].</summary>
         public double AngleBetween(PointD a, PointD b)

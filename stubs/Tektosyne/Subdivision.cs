@@ -41,8 +41,6 @@ namespace Tektosyne.Geometry
 
         public IEnumerable<PointD> Nodes => Vertices.Keys;
 
-        public IEnumerable<SubdivisionEdge> Edges => _edges.Values;
-
         public bool Contains(PointD q) => Vertices.ContainsKey(q);
 
         public double GetDistance(PointD source, PointD target) => (target - source).Length;
