@@ -25,11 +25,12 @@ namespace ZalmeVan.Tests
         {
             var block = Subdivision.FromPolygons(new List<Vector2d[]> { Rectangle(0, 0, 100, 60) }, 0);
             var tree = new STree(block, 1000);
-            foreach (var p in tree.Polygons) output.WriteLine(string.Join(" ", p.Vertices) + " area " + p.GetArea());
             Assert.True(tree.Polygons.Count > 1);
             double region = tree.Regions.Sum(r => r.GetArea());
             Assert.Equal(region, tree.Polygons.Sum(p => p.GetArea()), 3);
             Assert.All(tree.Polygons, p => Assert.True(p.GetArea() <= 1000));
+            Assert.All(tree.Leaves, leaf => Assert.NotEmpty(leaf.Buildings));
+            Assert.All(tree.Leaves, leaf => Assert.All(leaf.Buildings, b => Assert.InRange(b.GetArea(), 1, leaf.Region.GetArea())));
         }
     
         [Fact]

@@ -21,6 +21,12 @@ namespace ZalmeVan.Geometry
             });
         }
 
+        /// <summary>The closed outline through the points as a polygon.</summary>
+        public static Polygon ToPolygon(Vector2d[] points)
+        {
+            return Factory.CreatePolygon(points.Concat(new[] { points[0] }).Select(v => new Coordinate(v.X, v.Y)).ToArray());
+        }
+
         /// <summary>The ring of coordinates as a polygon, without a repeated closing point.</summary>
         public static Poly2D ToPoly2D(Coordinate[] coordinates)
         {

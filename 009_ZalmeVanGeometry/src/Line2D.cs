@@ -84,10 +84,8 @@ namespace ZalmeVan.Geometry
         /// <summary>The distance from q to the nearest point of this segment.</summary>
         public double DistanceToPoint(Vector2d q)
         {
-            Vector2d v = Vector;
-            double length2 = v.LengthSquared;
-            double u = length2 == 0 ? 0 : Math.Max(0, Math.Min(1, Vector2d.Dot(q - Start, v) / length2));
-            return (Start + v * u - q).Length;
+            Vector2d nearest = new Vector2d();
+            return GeoAlgorithms2D.DistancePointToSegment(q, Start, End, ref nearest);
         }
 
         /// <summary>The shortest distance between the two segments; zero when they meet.</summary>

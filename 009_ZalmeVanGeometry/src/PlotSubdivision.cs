@@ -44,8 +44,7 @@ namespace ZalmeVan.Geometry.ReversedRTree
             return polygonizer.GetPolygons().Cast<Polygon>()
                 .Select(face =>
                 {
-                    Vector2d[] ring = face.ExteriorRing.Coordinates.Take(face.ExteriorRing.NumPoints - 1)
-                        .Select(c => new Vector2d(c.X, c.Y)).ToArray();
+                    Vector2d[] ring = GeometryConverter.ToPoly2D(face.ExteriorRing.Coordinates).PointsFirstLoop;
                     if (GeoAlgorithms2D.PolygonArea(ring) < 0) Array.Reverse(ring);
                     return ring;
                 })

@@ -87,12 +87,10 @@ namespace ZalmeVan.Geometry
         /// </summary>
         public bool Offset(double distance)
         {
-            var factory = new GeometryFactory();
-            var polygon = factory.CreatePolygon(PointsFirstLoop.Concat(new[] { PointsFirstLoop[0] }).Select(v => new Coordinate(v.X, v.Y)).ToArray());
-            var grown = polygon.Buffer(distance, new BufferParameters { JoinStyle = NetTopologySuite.Operation.Buffer.JoinStyle.Mitre, MitreLimit = 10 }) as Polygon;
+            var grown = GeometryConverter.ToPolygon(PointsFirstLoop).Buffer(distance, new BufferParameters { JoinStyle = NetTopologySuite.Operation.Buffer.JoinStyle.Mitre, MitreLimit = 10 }) as Polygon;
             if (grown == null || grown.IsEmpty)
                 return false;
-            Vector2d[] ring = grown.ExteriorRing.Coordinates.Take(grown.ExteriorRing.NumPoints - 1).Select(c => new Vector2d(c.X, c.Y)).ToArray();
+            Vector2d[] ring = GeometryConverter.ToPoly2D(grown.ExteriorRing.Coordinates).PointsFirstLoop;
             if (Math.Sign(GeoAlgorithms2D.PolygonArea(ring)) != Math.Sign(GeoAlgorithms2D.PolygonArea(PointsFirstLoop)))
                 Array.Reverse(ring);
             Points = new[] { ring };

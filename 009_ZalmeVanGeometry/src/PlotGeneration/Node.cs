@@ -93,12 +93,10 @@ namespace ZalmeVan.Geometry.PlotGeneration
         /// </summary>
         public void CalculateBuildings(List<Line2D> streetEdges, Parameter parameters, Polygon buildable)
         {
-            var factory = new GeometryFactory();
-            Func<Vector2d[], NetTopologySuite.Geometries.Polygon> toPolygon = points =>
-                factory.CreatePolygon(points.Concat(new[] { points[0] }).Select(v => new Coordinate(v.X, v.Y)).ToArray());
-            NetTopologySuite.Geometries.Geometry area = toPolygon(Region.Vertices).Buffer(0);
+            NetTopologySuite.Geometries.Geometry parcel = GeometryConverter.ToPolygon(Region.Vertices).Buffer(0);
+            NetTopologySuite.Geometries.Geometry area = parcel;
             if (buildable != null && buildable.Vertices.Length > 2)
-                area = area.Intersection(toPolygon(buildable.Vertices).Buffer(0));
+                area = area.Intersection(GeometryConverter.ToPolygon(buildable.Vertices).Buffer(0));
             double depth = parameters.buildingLength > 0 ? parameters.buildingLength : parameters.buildingWidth;
             Buildings.Clear();
             foreach (Line2D edge in streetEdges)
@@ -108,13 +106,13 @@ namespace ZalmeVan.Geometry.PlotGeneration
                 Vector2d direction = edge.DirectionVectorStartEnd;
                 Vector2d inward = new Vector2d(-direction.Y, direction.X);
                 Vector2d middle = (edge.Start + edge.End) / 2;
-                if (!toPolygon(Region.Vertices).Buffer(0).Contains(factory.CreatePoint(new Coordinate(middle.X + inward.X * 1e-3, middle.Y + inward.Y * 1e-3))))
+                if (!parcel.Contains(parcel.Factory.CreatePoint(new Coordinate(middle.X + inward.X * 1e-3, middle.Y + inward.Y * 1e-3))))
                     inward = -inward;
-                var footprint = area.Intersection(toPolygon(new[] { edge.Start, edge.End, edge.End + inward * depth, edge.Start + inward * depth }));
+                var footprint = area.Intersection(GeometryConverter.ToPolygon(new[] { edge.Start, edge.End, edge.End + inward * depth, edge.Start + inward * depth }));
                 for (int i = 0; i < footprint.NumGeometries; i++)
                 {
                     if (footprint.GetGeometryN(i) is NetTopologySuite.Geometries.Polygon part && part.Area > 0)
-                        Buildings.Add(new Polygon(part.ExteriorRing.Coordinates.Take(part.ExteriorRing.NumPoints - 1).Select(c => new Vector2d(c.X, c.Y)).ToArray()));
+                        Buildings.Add(new Polygon(GeometryConverter.ToPoly2D(part.ExteriorRing.Coordinates).PointsFirstLoop));
                 }
             }
         }
