@@ -44,12 +44,6 @@ namespace ZalmeVan.Geometry
             return RotatePoint(center, vector, angle);
         }
 
-        /// <summary>The convex hull of the points, counter-clockwise.</summary>
-        public static List<Vector2d> ConvexHullFromPoints(IEnumerable<Vector2d> points)
-        {
-            return ConvexHull(points);
-        }
-
         /// <summary>The lines joined into one geometry, noded where they cross.</summary>
         public static NetTopologySuite.Geometries.Geometry Add_lines_to_graph(List<NetTopologySuite.Geometries.Geometry> lines)
         {

@@ -70,7 +70,7 @@ namespace ZalmeVan.Geometry
         }
 
         /// <summary>The convex hull, counter-clockwise (Andrew's monotone chain).</summary>
-        public static List<Vector2d> ConvexHull(IEnumerable<Vector2d> points)
+        public static List<Vector2d> ConvexHullFromPoints(IEnumerable<Vector2d> points)
         {
             List<Vector2d> p = points.Distinct().OrderBy(v => v.X).ThenBy(v => v.Y).ToList();
             if (p.Count < 3) return p;
@@ -93,7 +93,7 @@ namespace ZalmeVan.Geometry
         /// <summary>The corners of the rectangle of least area around the points, one side on a hull edge.</summary>
         public static Vector2d[] MinimalBoundingRectangle(List<Vector2d> points)
         {
-            List<Vector2d> hull = ConvexHull(points);
+            List<Vector2d> hull = ConvexHullFromPoints(points);
             Vector2d[] best = null;
             double bestArea = double.MaxValue;
             for (int i = 0; i < hull.Count; i++)
