@@ -115,7 +115,9 @@ namespace ZalmeVan.Tests
             var added = new StreetPattern(border);
             added.AddEdge(new PointD(0, 0), new PointD(100, 0));
             added.AddEdge(new PointD(50, -50), new PointD(50, 50));
-            Assert.Single(added.Graph.ToLines());
+            added.AddEdge(new PointD(0, 0), new PointD(0.1, 0.7));
+            added.AddEdge(new PointD(1.5, 1.5), new PointD(0.1, 0.7));
+            Assert.Equal(3, added.Graph.ToLines().Length);
         }
 
         [Fact]

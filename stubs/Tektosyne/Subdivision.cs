@@ -143,7 +143,7 @@ namespace Tektosyne.Geometry
             HashSet<SubdivisionEdge> ignore = new HashSet<SubdivisionEdge>(moved.Concat(moved.Select(e => e.Twin)));
             foreach (SubdivisionEdge edge in moved)
             {
-                if (edge.Destination == target || !IsFree(new LineD(target, edge.Destination), ignore))
+                if (edge.Destination == target || !IsFree(new LineD(target, edge.Destination), ignore, source))
                     return false;
             }
             foreach (SubdivisionEdge edge in moved)
@@ -205,7 +205,7 @@ namespace Tektosyne.Geometry
             return result;
         }
 
-        private bool IsFree(LineD line, HashSet<SubdivisionEdge> ignore)
+        private bool IsFree(LineD line, HashSet<SubdivisionEdge> ignore, PointD? moving = null)
         {
             foreach (SubdivisionEdge edge in _edges.Values)
             {
@@ -220,16 +220,13 @@ namespace Tektosyne.Geometry
                         return false;
                     continue;
                 }
-                if (!crossing.Exists)
-                    continue;
-                PointD shared = crossing.Shared.Value;
-                bool atSharedVertex = sharesVertex && (shared == line.Start || shared == line.End) && (shared == other.Start || shared == other.End);
-                if (!atSharedVertex)
+                // Edges that are not parallel and share a vertex meet only there.
+                if (crossing.Exists && !sharesVertex)
                     return false;
             }
             foreach (PointD vertex in Vertices.Keys)
             {
-                if (vertex != line.Start && vertex != line.End && line.DistanceSquared(vertex) == 0)
+                if (vertex != line.Start && vertex != line.End && vertex != moving && line.DistanceSquared(vertex) == 0)
                     return false;
             }
             return true;
