@@ -92,10 +92,11 @@ namespace ZalmeVan.Tests
             CGeom3d.AreaTriangle(new Vec(0, 0, 0), new Vec(3, 0, 0), new Vec(0, 4, 0), ref area);
             Assert.Equal(6, area, 9);
 
-            // One octant of a sphere of radius 2 around (5, 5, 5): a quarter of a hemisphere, 4π·4/8.
-            var centre = new Vec(5, 5, 5);
-            double octant = CGeom3d.AreaSphereTriangle(new Vec(7, 5, 5), new Vec(5, 7, 5), new Vec(5, 5, 7), centre);
-            Assert.Equal(2 * Math.PI, octant, 9);
+            // Two octants of a sphere of radius 3 around (1, 2, 3): a quarter of the sphere, 4π·9/4.
+            var centre = new Vec(1, 2, 3);
+            double octants = CGeom3d.AreaSphereQuad(new Vec(1, 2, 6), new Vec(4, 2, 3), new Vec(1, 5, 3), new Vec(-2, 2, 3), centre);
+            Assert.Equal(9 * Math.PI, octants, 9);
+            AssertVec(1, 2, 3, centre);
         }
 
         [Fact]

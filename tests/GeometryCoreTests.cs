@@ -12,7 +12,7 @@ namespace ZalmeVan.Tests
         [Fact]
         public void ApproximatelyRoundsAndCompares()
         {
-            Assert.Equal(1.0, Approximately.Round(1.0, 0.01));
+            Assert.Equal(-1.0, Approximately.Round(-0.9999, 0.01));
             Assert.Equal(0.123, Approximately.Round(0.123, 0.01));
             Assert.Equal(1.0, Approximately.Round(1.0000000004));
             Assert.Equal(new Complex(1, 2), Approximately.Round(new Complex(1.0000000004, 2.0000000003)));

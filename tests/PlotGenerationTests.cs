@@ -21,16 +21,25 @@ namespace ZalmeVan.Tests
             new[] { new Vector2d(x0, y0), new Vector2d(x1, y0), new Vector2d(x1, y1), new Vector2d(x0, y1) };
 
         [Fact]
-        public void STreeTilesABlockWithParcelsUnderTheMaximumArea()
+        public void STreeTilesBlocksWithParcelsUnderTheMaximumArea()
         {
-            var block = Subdivision.FromPolygons(new List<Vector2d[]> { Rectangle(0, 0, 100, 60) }, 0);
-            var tree = new STree(block, 1000);
-            Assert.True(tree.Polygons.Count > 1);
+            var blocks = Subdivision.FromPolygons(new List<Vector2d[]> { Rectangle(0, 0, 100, 60), Rectangle(100, 0, 200, 60) }, 0);
+            var tree = new STree(blocks, 1000);
+            Assert.Equal(2, tree.Regions.Length);
             double region = tree.Regions.Sum(r => r.GetArea());
             Assert.Equal(region, tree.Polygons.Sum(p => p.GetArea()), 3);
             Assert.All(tree.Polygons, p => Assert.True(p.GetArea() <= 1000));
             Assert.All(tree.Leaves, leaf => Assert.NotEmpty(leaf.Buildings));
             Assert.All(tree.Leaves, leaf => Assert.All(leaf.Buildings, b => Assert.InRange(b.GetArea(), 1, leaf.Region.GetArea())));
+        }
+
+        [Fact]
+        public void Initialize2BisectsABlockIntoParcelsOneBuildingWide()
+        {
+            var tree = new STree(Subdivision.FromPolygons(new List<Vector2d[]> { Rectangle(0, 0, 100, 60) }, 0), 1000);
+            tree.Initialize2();
+            var areas = tree.Polygons.Select(p => Math.Round(p.GetArea(), 6)).OrderBy(a => a).ToList();
+            Assert.Equal(new double[] { 378, 378, 540, 540, 540, 540, 540, 540, 540, 540 }, areas);
         }
     
         [Fact]
@@ -51,6 +60,7 @@ namespace ZalmeVan.Tests
             Assert.Equal(36, Plot.OffsetPolygons2(new[] { square }, 2)[0].GetArea(), 9);
 
             Assert.Equal(75, Plot.ClipPolygons(square, new Plot(Rectangle(5, 5, 15, 15))).GetArea(), 9);
+            Assert.Empty(Plot.OffsetPolygons(new Plot(Rectangle(0, 0, 4, 4)), 3).Vertices);
 
             var moved = new Plot(Rectangle(20, 20, 24, 24));
             moved.MoveTo(new Line2D(0, -10, 10, -10));
@@ -76,6 +86,7 @@ namespace ZalmeVan.Tests
             Assert.Equal(36, Reversed.OffsetPolygons2(new[] { square }, 2)[0].GetArea(), 9);
 
             Assert.Equal(75, Reversed.ClipPolygons(square, new Reversed(Rectangle(5, 5, 15, 15))).GetArea(), 9);
+            Assert.Empty(Reversed.OffsetPolygons(new Reversed(Rectangle(0, 0, 4, 4)), 3).Vertices);
 
             var moved = new Reversed(Rectangle(20, 20, 24, 24));
             moved.MoveTo(new Line2D(0, -10, 10, -10));

@@ -45,7 +45,7 @@ namespace ZalmeVan.Geometry
 	        // gives 12.
 	        double vn = Math.Round(v/precision);
 
-	        int exp = (int)Math.Round(Math.Log10(vn)/2);
+	        int exp = (int)Math.Round((vn == 0 ? 0 : Math.Log10(Math.Abs(vn)))/2);
 	        double ex = Math.Pow(10, exp);
 
 	        double r = Math.Round (v/precision/ex)*ex;

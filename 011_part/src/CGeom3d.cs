@@ -918,8 +918,8 @@ public partial class CGeom3d : IDisposable
 
 	public static double AreaSphereQuad(Vec_3d P1, Vec_3d P2, Vec_3d P3, Vec_3d P4, Vec_3d Mittelpunkt)
 	{
-		Vec_3d center1 = new Vec_3d();
-		Vec_3d center2 = new Vec_3d();
+		Vec_3d center1 = new Vec_3d(Mittelpunkt);
+		Vec_3d center2 = new Vec_3d(Mittelpunkt);
 		double area = AreaSphereTriangle(P1, P3, P4, center2) + AreaSphereTriangle(P1, P2, P3, center1);
 		Vec_3d assigned = default(Vec_3d);
 		double divisor = 2.0;

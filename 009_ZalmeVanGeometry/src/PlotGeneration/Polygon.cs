@@ -9,7 +9,7 @@ namespace ZalmeVan.Geometry.PlotGeneration
     // Polygon class
     public class Polygon
     {
-        public static readonly Polygon Empty;
+        public static readonly Polygon Empty = new Polygon(new OpenTK.Vector2d[0]);
         public OpenTK.Vector2d[] Vertices { get; set; }
         public Line2D[] Edges { get; set; }
         public Rect2D Bounds { get; set; }

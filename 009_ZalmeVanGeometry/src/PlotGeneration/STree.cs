@@ -332,7 +332,7 @@ namespace ZalmeVan.Geometry.PlotGeneration
             Polygons = new List<Polygon>();
             firstLevelNodes = new List<Node>();
             //First offset the unbounded urban block
-            var polyRegions = Polygon.ToPolygonArrayFromVector2dArray(this.Graph.ToPolygons());
+            var polyRegions = Polygon.ToPolygonArrayFromVector2dArray(this.OriginalGraph.ToPolygons());
             Regions = Polygon.OffsetPolygons2(polyRegions, this.LayoutParameters.StreetOffset);
 
             // Detect which edge is on the geo-context boundary
@@ -1018,15 +1018,7 @@ namespace ZalmeVan.Geometry.PlotGeneration
 
             if (double.IsNaN(subDLine.Length) || subDLine.Length == 0)
             {
-                try
-                {
-                    polyRegions = CreateSubdivision(_curNode);
-                }
-                catch
-                {
-                    polyRegions = new Polygon[1];
-                    polyRegions[0] = (_curNode.Region);
-                }
+                polyRegions = new[] { _curNode.Region };
             }
             else
             {
@@ -1080,15 +1072,7 @@ namespace ZalmeVan.Geometry.PlotGeneration
 
                 if (double.IsNaN(subDLine.Length) || subDLine.Length == 0)
                 {
-                    try
-                    {
-                        polyRegions = SplitBisectPolygon(_curNode, subBlockWidth).ToArray();
-                    }
-                    catch
-                    {
-                        polyRegions = new Polygon[1];
-                        polyRegions[0] = (_curNode.Region);
-                    }
+                    polyRegions = new[] { currentRegion };
 
                     if (polyRegions.Length > 1)
                     {
@@ -1164,7 +1148,7 @@ namespace ZalmeVan.Geometry.PlotGeneration
 
             if (streetEdges.Count > 0)
             {
-                _curNode.CalculateBuildings(streetEdges, this.LayoutParameters, Root.Buildable);
+                _curNode.CalculateBuildings(streetEdges, this.LayoutParameters, _curNode.RootBuildable);
             }
         }
 
@@ -1255,7 +1239,7 @@ namespace ZalmeVan.Geometry.PlotGeneration
             double minAngle2 = Math.PI / 4;
             double maxAngle2 = Math.PI * 3 / 4;
 
-            if (splittedSubDLineLength < subDLine.Length)
+            if (splittedSubDLineLength < subDLine.Length && !Approximately.Equal(splittedSubDLineLength, subDLine.Length))
             {
                 if ((subDLine.Angle > minAngle1 && subDLine.Angle < maxAngle1) || (subDLine.Angle > minAngle2 && subDLine.Angle < maxAngle2))
                 {

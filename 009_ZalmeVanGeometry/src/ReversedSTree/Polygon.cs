@@ -50,7 +50,7 @@ namespace ZalmeVan.Geometry.ReversedSTree
         /// <summary>
         /// Empty instance for checking purposes
         /// </summary>
-        public static readonly Polygon Empty;
+        public static readonly Polygon Empty = new Polygon(new Vector2d[0]);
 
         /// <summary>
         /// Initializes a new instance of the <see cref="Polygon"/> class.
