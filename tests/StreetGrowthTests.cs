@@ -30,6 +30,17 @@ namespace ZalmeVan.Tests
             return network;
         }
 
+        static UndirectedGraph<Vector2d, UndirectedEdge<Vector2d>> Streets(params double[] ends)
+        {
+            var network = new UndirectedGraph<Vector2d, UndirectedEdge<Vector2d>>(false);
+            for (int i = 0; i < ends.Length; i += 4)
+                network.AddVerticesAndEdge(new UndirectedEdge<Vector2d>(new Vector2d(ends[i], ends[i + 1]), new Vector2d(ends[i + 2], ends[i + 3])));
+            return network;
+        }
+
+        static InstructionNodeAbsolute Node(long index, long parent, float length, int maxConnectivity, double x = 0, double y = 0) =>
+            new InstructionNodeAbsolute(index, 0, length) { ParentIndex = parent, MaxConnectivity = maxConnectivity, Position = new Vector2d(x, y) };
+
         static int Crossings(UndirectedGraph<Vector2d, UndirectedEdge<Vector2d>> graph)
         {
             var lines = graph.Edges.Select(e => new Line2D(e.Source, e.Target)).ToList();
@@ -57,6 +68,25 @@ namespace ZalmeVan.Tests
             Assert.True(network.EdgeCount > start.EdgeCount + 4);
             Assert.All(network.Vertices, v => Assert.True(outer.ContainsPoint(v), v.ToString()));
             Assert.Equal(0, Crossings(network));
+
+            // A street of 20 that climbs 1000 (88.9°) is refused under a slope limit of 60°.
+            var topography = new[,] { { new Vector3d(250, 250, 0), new Vector3d(750, 250, 0) }, { new Vector3d(250, 750, 1000), new Vector3d(750, 750, 1000) } };
+            int maxSlope = ControlParameters.MaxSlope;
+            ControlParameters.MaxSlope = 60;
+            try
+            {
+                var street = Streets(500, 480, 500, 490);
+                var climb = new InstructionTreePisa(0, street, border);
+                climb.Nodes.Clear();
+                climb.Nodes.AddRange(new[] { Node(0, -1, 0, 4, 500, 490), Node(1, 0, 20, 4) });
+                var steep = new StreetPattern(border, null, topography, new List<Func<Vector2d, Vector2d, Vector2d>>());
+                steep.GrowStreetPatternNew(climb, street);
+                Assert.Equal(5, steep.QGraph.EdgeCount);
+            }
+            finally
+            {
+                ControlParameters.MaxSlope = maxSlope;
+            }
         }
     
         [Fact]
@@ -94,14 +124,18 @@ namespace ZalmeVan.Tests
         [Fact]
         public void StreetPatternGrowsOnTheSubdivision()
         {
+            // Node 8 closes under its closed parent 0; the chain of 31 below node 3 is no branch of it.
             var border = Square(1000);
-            var start = Cross(500, 100);
-            var tree = new InstructionTreePisa(3, start, border);
+            var tree = new InstructionTreePisa(0, Streets(500, 500, 600, 500), border);
+            tree.Nodes.Clear();
+            tree.Nodes.AddRange(new[] { Node(0, -1, 0, 1, 500, 500), Node(5, -1, 0, 4, 600, 500), Node(6, 0, 10, 4), Node(8, 0, 10, 4), Node(3, 5, 10, 4) });
+            for (int i = 0; i < 31; i++)
+                tree.Nodes.Add(Node(100 + i, i == 0 ? 3 : 99 + i, 10, 4));
             var pattern = new StreetPattern(border);
-            var initial = Subdivision.FromLines(start.Edges.Select(e => new LineD(e.Source.ToPointD(), e.Target.ToPointD())).ToArray(), 0);
-            pattern.GrowStreetPatternSubdiv(tree, initial);
+            pattern.GrowStreetPatternSubdiv(tree, Subdivision.FromLines(new[] { new LineD(new PointD(500, 500), new PointD(600, 500)) }, 0));
             int grown = pattern.Graph.ToLines().Length;
-            Assert.True(grown > 4);
+            Assert.Equal(33, grown);
+            Assert.Equal(36, tree.Nodes.Count);
 
             for (int i = 0; i < 30; i++)
                 pattern.GrowStreetPatternBasic();
@@ -121,7 +155,7 @@ namespace ZalmeVan.Tests
         }
 
         [Fact]
-        public void CleanUpSubdivMergesNearVertices()
+        public void CleanUpMergesNearVertices()
         {
             int minDistance = ControlParameters.MinDistance;
             ControlParameters.MinDistance = 20;
@@ -133,6 +167,14 @@ namespace ZalmeVan.Tests
                 pattern.CleanUpSubdiv();
                 Assert.Equal(3, pattern.Graph.Vertices.Count);
                 Assert.True(pattern.Graph.Contains(new PointD(101.5, 0)));
+
+                // Three streets stored towards the junction (100, 0), one towards the end (105, 5) near it.
+                var junction = new StreetPattern(Square(1000));
+                junction.QGraph = Streets(0, 0, 100, 0, 100, -100, 100, 0, 200, 0, 100, 0, 105, 100, 105, 5);
+                junction.CleanUp();
+                Assert.Equal(4, junction.QGraph.EdgeCount);
+                Assert.Equal(5, junction.QGraph.VertexCount);
+                Assert.Equal(4, junction.QGraph.AdjacentDegree(new Vector2d(102.5, 2.5)));
             }
             finally
             {
@@ -179,10 +221,14 @@ namespace ZalmeVan.Tests
             Assert.Equal(network.VertexCount, grown.VertexCount);
             Assert.Equal(network.Edges.Sum(e => e.Source.Distance(e.Target)), grown.Edges.Sum(e => e.Source.Distance(e.Target)), 3);
 
-            var cluster = network.Vertices.Where(v => v.Y <= 100).ToList();
-            var clusterTree = new TreeGenerator().TreeFromCluster(network, cluster);
-            var clusterStreets = network.Edges.Count(e => cluster.Contains(e.Source) && cluster.Contains(e.Target));
-            Assert.Equal(clusterStreets, new StreetPatternAbsoluteAngle().GrowStreetPattern(clusterTree).EdgeCount);
+            // A path of 3 streets and a ring of 8, joined through (70, 40) outside the cluster: the ring is the larger tree.
+            var joined = Streets(40, 40, 50, 40, 30, 40, 40, 40, 60, 40, 50, 40, 60, 40, 70, 40, 70, 40, 80, 40);
+            var ring = new[] { new Vector2d(0, 0), new Vector2d(40, 0), new Vector2d(80, 0), new Vector2d(80, 40), new Vector2d(80, 80), new Vector2d(40, 80), new Vector2d(0, 80), new Vector2d(0, 40) };
+            for (int i = 0; i < ring.Length; i++)
+                joined.AddVerticesAndEdge(new UndirectedEdge<Vector2d>(ring[i], ring[(i + 1) % ring.Length]));
+            var clusterTree = new TreeGenerator().TreeFromCluster(joined, joined.Vertices.Where(v => v != new Vector2d(70, 40)).ToList());
+            Assert.Equal(9, clusterTree.Nodes.Count());
+            Assert.Equal(8, new StreetPatternAbsoluteAngle().GrowStreetPattern(clusterTree).EdgeCount);
         }
 
         [Fact]

@@ -553,7 +553,7 @@ namespace ZalmeVan.Optimization
             if (_topoPoints != null && _cusomFunctions.Count == 0 && !isBorderEdge && ControlParameters.MaxSlope < Int32.MaxValue){
                 double hDiff = ComputeHeightDifference(parentPt, newPt);
                 double curDist = GeoAlgorithms2D.DistancePoints(parentPt, newPt);
-                if (curDist>0 && Math.Abs(GeoAlgorithms2D.RadianToDegree(Math.Tanh(hDiff / curDist))) > ControlParameters.MaxSlope){
+                if (curDist>0 && Math.Abs(GeoAlgorithms2D.RadianToDegree(Math.Atan(hDiff / curDist))) > ControlParameters.MaxSlope){
                     nodeAdded = false;
                 }
             }
@@ -701,7 +701,7 @@ namespace ZalmeVan.Optimization
                         curInstructNode.Closed = true;
                         //cut off branch to avoid history grows long
                         List<InstructionNodeAbsolute> tmpNodes = new List<InstructionNodeAbsolute>();
-                        int nodeIdx = instructTree.Nodes.IndexOf(curInstructNode);
+                        long nodeIdx = curInstructNode.Index;
                         tmpNodes = instructTree.FindBranch(tmpNodes, nodeIdx);
                         if (tmpNodes.Count > 30)
                         {
@@ -1020,7 +1020,7 @@ namespace ZalmeVan.Optimization
                 {
                     double hDiff = ComputeHeightDifference(parentPt.ToVector2D(), newPt.ToVector2D());
                     double curDist = GeoAlgorithms2D.DistancePoints(parentPt.ToVector2D(), newPt.ToVector2D());
-                    if (curDist > 0 && Math.Abs(GeoAlgorithms2D.RadianToDegree(Math.Tanh(hDiff / curDist))) > ControlParameters.MaxSlope)
+                    if (curDist > 0 && Math.Abs(GeoAlgorithms2D.RadianToDegree(Math.Atan(hDiff / curDist))) > ControlParameters.MaxSlope)
                     {
                         nodeAdded = false;
                     }
@@ -1315,7 +1315,7 @@ namespace ZalmeVan.Optimization
                         List<Vector2d> firstVertSuccs = QGraph.GetNeighbors(firstVert);
                         connectingPts.AddRange(firstVertSuccs);
                         foreach (Vector2d secVert in firstVertSuccs){
-                            var cutEdge = QGraph.Edges.ToList().Find(x => x.Source == firstVert && x.Target == secVert);
+                            var cutEdge = QGraph.Edges.ToList().Find(x => (x.Source == firstVert && x.Target == secVert) || (x.Source == secVert && x.Target == firstVert));
                             if (cutEdge != null){
                                 QGraph.RemoveEdge(cutEdge);
                                 foundnear = true;

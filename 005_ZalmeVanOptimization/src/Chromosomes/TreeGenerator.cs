@@ -54,6 +54,8 @@ namespace ZalmeVan.Optimization.Chromosomes
             var edges = edgesToSearch.Select(edge => new Tuple<Vector2d,Vector2d>(edge.Source, edge.Target));
             var edgeArray = new HashSet<Tuple<Vector2d, Vector2d>>(edges);
             var edgeArray2 = new HashSet<Tuple<Vector2d, Vector2d>>(edges);
+            edgeArray2.Remove(new Tuple<Vector2d, Vector2d>(initEdge.Source, initEdge.Target));
+            edgeArray2.Remove(new Tuple<Vector2d, Vector2d>(initEdge.Target, initEdge.Source));
 
             var vertexDict = new Dictionary<long, Tuple<InstructionNodeAbsolute, Vector2d>>(graph.VertexCount);
 
@@ -119,6 +121,7 @@ namespace ZalmeVan.Optimization.Chromosomes
 
                         usedEdgeCombinations.Add(edgeCombi);
                         edgeArray2.Remove(edgeCombi);
+                        edgeArray2.Remove(edgeCombi2);
 
                     }
 
