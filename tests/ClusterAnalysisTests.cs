@@ -92,7 +92,7 @@ namespace ZalmeVan.Tests
                 var feature = features[1];
                 Assert.Equal("Feature", (string)feature["type"]);
                 Assert.Equal("LineString", (string)feature["geometry"]["type"]);
-                var coordinates = feature["geometry"]["coordinates"].Select(c => new Vector2d((double)c[1], (double)c[0])).ToList();
+                var coordinates = feature["geometry"]["coordinates"].Select(c => new Vector2d((double)c[0], (double)c[1])).ToList();
                 Assert.Equal(clusters[1], coordinates);
                 Assert.Equal(ClusterAnalysisExporter.FieldsWithoutCentrality.Select(f => f.ToString()), ((JObject)feature["properties"]).Properties().Select(p => p.Name));
                 Assert.Equal(400, (double)feature["properties"]["Area"], 6);
@@ -108,6 +108,9 @@ namespace ZalmeVan.Tests
         {
             var graph = Network();
             var clusters = new FeatureClustering().FindClusters(graph, 3, 4).Select(c => c.ToList()).ToList();
+            var features = (double[][])typeof(FeatureClustering).GetMethod("CalculateFeatures", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .Invoke(null, new object[] { graph, graph.Vertices.ToArray() });
+            Assert.Contains(features, f => f[2] > 0);
             Assert.NotEmpty(clusters);
             Assert.Equal(clusters.Sum(c => c.Count), clusters.SelectMany(c => c).Distinct().Count());
             foreach (var cluster in clusters)

@@ -56,6 +56,21 @@ namespace ZalmeVan.Tests
             AssertTwoNeighbourhoods(clustering.FindClustersUpgma(graph).Clusters(2));
             foreach (var strategy in new[] { HierarchicalCluster.Strategy.FastUPGMA, HierarchicalCluster.Strategy.WPGMA, HierarchicalCluster.Strategy.SingleLinkage })
                 AssertTwoNeighbourhoods(clustering.FindClusters(graph, strategy).Clusters(2));
+
+            // Clumps on a path at x = -12, -4, 0 and 10: after -4 and 0, the clump at -12 (average 10) joins before 10 (average 12).
+            var path = new UndirectedGraph<Vector2d, UndirectedEdge<Vector2d>>(false);
+            Vector2d previous = new Vector2d(double.NaN, 0);
+            foreach (double x in new[] { 10.0, 0, -4, -12 })
+            {
+                var clump = new[] { new Vector2d(x, 0), new Vector2d(x + 0.1, 0), new Vector2d(x + 0.1, 0.1), new Vector2d(x, 0.1) };
+                for (int i = 0; i < 4; i++)
+                    path.AddVerticesAndEdge(new UndirectedEdge<Vector2d>(clump[i], clump[(i + 1) % 4]));
+                if (!double.IsNaN(previous.X))
+                    path.AddEdge(new UndirectedEdge<Vector2d>(previous, clump[0]));
+                previous = clump[1];
+            }
+            foreach (var strategy in new[] { HierarchicalCluster.Strategy.FastUPGMA, HierarchicalCluster.Strategy.WPGMA })
+                Assert.Contains(clustering.FindClusters(path, strategy).Clusters(2), c => c.Count() == 4 && c.All(v => v.X >= 10));
         }
 
         [Fact]

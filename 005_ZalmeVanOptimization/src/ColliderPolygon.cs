@@ -67,7 +67,7 @@ namespace ZalmeVan.Optimization
             {
                 var triangle = convexDecomposition[i];
                 PolyClipError error;
-                YuPengClipper.Union(decomposedVertices, triangle, out error);
+                decomposedVertices = YuPengClipper.Union(decomposedVertices, triangle, out error)[0];
             }
 
             Single density = 1;

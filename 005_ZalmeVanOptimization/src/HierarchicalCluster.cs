@@ -261,8 +261,9 @@ namespace ZalmeVan.Optimization
             var newIndex = Math.Min(oldCluster1, oldCluster2);
             var cluster1Size = clusters[oldCluster1].Count();
             var cluster2Size = clusters[oldCluster2].Count();
-            for (var k = 0; k < newIndex; k++)
+            for (var k = 0; k < distance.Length; k++)
             {
+                if (k == oldCluster1 || k == oldCluster2) continue;
                 var newDist1 = distance[Math.Max(oldCluster1, k)][Math.Min(oldCluster1, k)];
                 var newDist2 = distance[Math.Max(oldCluster2, k)][Math.Min(oldCluster2, k)];
                 distance[Math.Max(newIndex, k)][Math.Min(newIndex, k)] = ((cluster1Size * newDist1) + (cluster2Size * newDist2)) / (cluster1Size + cluster2Size);
@@ -273,8 +274,9 @@ namespace ZalmeVan.Optimization
         private static int CombineClusterWpgma(float[][] distance, int oldCluster1, int oldCluster2)
         {
             var newIndex = Math.Min(oldCluster1, oldCluster2);
-            for (var k = 0; k < newIndex; k++)
+            for (var k = 0; k < distance.Length; k++)
             {
+                if (k == oldCluster1 || k == oldCluster2) continue;
                 distance[Math.Max(newIndex, k)][Math.Min(newIndex, k)] = (distance[Math.Max(oldCluster1, k)][Math.Min(oldCluster1, k)] + distance[Math.Max(oldCluster2, k)][Math.Min(oldCluster2, k)]) / 2.0f;
             }
             return newIndex;

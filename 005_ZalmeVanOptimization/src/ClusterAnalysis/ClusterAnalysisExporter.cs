@@ -219,7 +219,7 @@ namespace ZalmeVan.Optimization.ClusterAnalysis
                     exportFields.ToDictionary(field => field.ToString(), field => ((object)this.chunkProperties[i][field].Value));
 
                 var feature = JObject.FromObject(
-                    new Feature(new LineString(clusters[i].Select(p => new GeographicPosition(p.X, p.Y))),
+                    new Feature(new LineString(clusters[i].Select(p => new GeographicPosition(p.Y, p.X))),
                         chunkProperties));
 
                 features.Add(feature);

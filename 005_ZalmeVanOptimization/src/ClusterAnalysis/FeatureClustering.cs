@@ -37,7 +37,7 @@ namespace ZalmeVan.Optimization.ClusterAnalysis
 							   let relativeArea = area / ClusterAnalysisExporter.GetBoundingCircleArea(block)
 							   from points in block.Points
 							   from point in points
-							   select new { Block = new { Area = area, RelativeArea = relativeArea }, Point = point }).ToLookup(element => element.Point, element => element.Block);
+							   select new { Block = new { Area = area, RelativeArea = relativeArea }, Point = nodes.MinBy(node => (node - point).LengthSquared) }).ToLookup(element => element.Point, element => element.Block);
 
 			// Create features (location and relative area) for each node
 			return (from vertex in nodes
