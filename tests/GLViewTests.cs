@@ -22,9 +22,9 @@ namespace ZalmeVan.Tests
             public void Wheel(int delta) => OnMouseWheel(new MouseEventArgs(MouseButtons.None, 0, 100, 100, delta));
         }
 
-        static void Show(Action<View> test)
+        static void Show(Action<View> test, int x = 0, int y = 0)
         {
-            using (var form = new Form { ClientSize = new Size(200, 200), StartPosition = FormStartPosition.Manual, Location = new Point(0, 0) })
+            using (var form = new Form { ClientSize = new Size(200, 200), StartPosition = FormStartPosition.Manual, Location = new Point(x, y) })
             {
                 var view = new View { Dock = DockStyle.Fill };
                 form.Controls.Add(view);
@@ -46,10 +46,11 @@ namespace ZalmeVan.Tests
             view.SwapBuffersActivated = false;
             view.Refresh();
             view.MakeCurrent();
-            var pixels = new byte[200 * 4];
+            int width = view.ClientSize.Width;
+            var pixels = new byte[width * 4];
             GL.ReadBuffer(ReadBufferMode.Back);
-            GL.ReadPixels(0, y, 200, 1, OpenTK.Graphics.OpenGL.PixelFormat.Rgba, PixelType.UnsignedByte, pixels);
-            return Enumerable.Range(0, 200).Select(i => Color.FromArgb(pixels[4 * i], pixels[4 * i + 1], pixels[4 * i + 2])).ToArray();
+            GL.ReadPixels(0, y, width, 1, OpenTK.Graphics.OpenGL.PixelFormat.Rgba, PixelType.UnsignedByte, pixels);
+            return Enumerable.Range(0, width).Select(i => Color.FromArgb(pixels[4 * i], pixels[4 * i + 1], pixels[4 * i + 2])).ToArray();
         }
 
         [Fact]
@@ -75,6 +76,21 @@ namespace ZalmeVan.Tests
                 Assert.Equal(Color.FromArgb(40, 50, 60), view.BackgroundColor);
                 view.CameraChange();
                 Assert.Same(view.Camera_2D, view.Camera);
+            });
+        }
+
+        [Fact]
+        public void AGrownViewDrawsCentred()
+        {
+            Show(view =>
+            {
+                view.BackgroundColor = Color.FromArgb(40, 50, 60);
+                view.ShowRaster = false;
+                view.AllObjectsList.ObjectsToDraw.Add(Square(-10, -10, 20));
+                view.FindForm().ClientSize = new Size(400, 300);
+                Application.DoEvents();
+                Assert.Equal(new Size(400, 300), view.ClientSize);
+                Assert.NotEqual(Color.FromArgb(40, 50, 60), Row(view, 150)[200]);
             });
         }
 
@@ -109,6 +125,26 @@ namespace ZalmeVan.Tests
                 Assert.True(view.Camera.Position.X > 0);
                 Assert.Equal(0, view.Camera.Position.Y, 6);
             });
+        }
+
+        [Fact]
+        public void ThreeDimensionalDragKeepsTheGrabbedPointUnderTheCursor()
+        {
+            Show(view =>
+            {
+                view.CameraChange();
+                view.Refresh();
+                var grabbed = view.Camera.GetPointXYPtn(50, 50);
+                Cursor.Position = view.PointToScreen(new Point(50, 50));
+                view.Down(MouseButtons.Right, 50, 50);
+                Cursor.Position = view.PointToScreen(new Point(70, 50));
+                view.Move(MouseButtons.Right, 70, 50);
+                view.Up(MouseButtons.Right, 70, 50);
+                view.Refresh();
+                var under = view.Camera.GetPointXYPtn(70, 50);
+                Assert.Equal(grabbed.X, under.X, 3);
+                Assert.Equal(grabbed.Y, under.Y, 3);
+            }, 300, 200);
         }
 
         [Fact]

@@ -167,6 +167,7 @@ namespace ZalmeVan.CustomGLControl
         public void SetupViewport()
         {
             this.MakeCurrent();     // Activate context
+            GL.Viewport(0, 0, ClientSize.Width, ClientSize.Height);
         }
 
 /******************************************************************************
@@ -343,8 +344,10 @@ namespace ZalmeVan.CustomGLControl
                 Vector3D old;
                 Vector3D neu;
 
-                old = this.Camera.GetPointXYPtn(_lastMouseLocation);
-                neu = this.Camera.GetPointXYPtn(Cursor.Position.X, Cursor.Position.Y);
+                Point lastPoint = PointToClient(new Point((int)_lastMouseLocation.X, (int)_lastMouseLocation.Y));
+                Point point = PointToClient(Cursor.Position);
+                old = this.Camera.GetPointXYPtn(lastPoint.X, lastPoint.Y);
+                neu = this.Camera.GetPointXYPtn(point.X, point.Y);
 
                 rayTrace2 = (neu.X - old.X);
                 rayTrace1 = (neu.Y - old.Y);
