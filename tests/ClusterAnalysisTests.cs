@@ -71,6 +71,13 @@ namespace ZalmeVan.Tests
             Assert.Equal(3240.0 / 25, second[Fields.StreetAngleMean], 6);
             Assert.False(second.ContainsKey(Fields.IntegrationMean));
 
+            // Streets of 0.2 and 0.8 fall into fractions 0.6 apart.
+            var small = new UndirectedGraph<Vector2d, UndirectedEdge<Vector2d>>(false);
+            small.AddVerticesAndEdge(new UndirectedEdge<Vector2d>(new Vector2d(0, 0), new Vector2d(0.2, 0)));
+            small.AddVerticesAndEdge(new UndirectedEdge<Vector2d>(new Vector2d(0.2, 0), new Vector2d(0.2, 0.8)));
+            var smallExporter = new ClusterAnalysisExporter(small, new[] { small.Vertices.ToArray() });
+            Assert.Equal(0.3, smallExporter.GetAnalysisData(0, Fields.StreetLengthSigma)[Fields.StreetLengthSigma], 6);
+
             var all = exporter.GetAnalysisData(ClusterAnalysisExporter.FieldsAll);
             foreach (var field in new[] { Fields.IntegrationMin, Fields.IntegrationMax, Fields.IntegrationMean, Fields.ChoiceMin, Fields.ChoiceMax, Fields.ChoiceMean })
                 Assert.All(all, d => Assert.InRange(d[field], 0, 1));

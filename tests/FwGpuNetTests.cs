@@ -72,6 +72,7 @@ namespace ZalmeVan.Tests
                 Assert.Equal(1, positions[3].GetY());
                 Assert.Equal(new double[] { 4, 10 }, graph.GetAllPathLengthWithChilds(n[0], positions, new[] { 1.5f, 10f }));
                 foreach (var p in positions) p.Dispose();
+                foreach (var p in positions) p.Dispose();
             }
         }
 
@@ -97,6 +98,7 @@ namespace ZalmeVan.Tests
                 Assert.Equal(2u, given[1].UsedCount);
                 Assert.Equal(new uint[] { 2, 2, 2, 2, 0, 0 }, e.Select(x => x.DirectedUsedCount).ToArray());
                 foreach (var b in given) b.Dispose();
+                foreach (var b in given) b.Dispose();
             }
         }
 
@@ -104,6 +106,9 @@ namespace ZalmeVan.Tests
         public void ClearAndDisposeLeaveNoEdgeBehind()
         {
             Graph graph = Chain(out Node[] n, out Edge[] e);
+            // The finalizer of a node that still holds edges leaves it as it is.
+            typeof(Node).GetMethod("Finalize", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(n[1], null);
+            Assert.Equal(2, n[1].OutgoingEdges.Length);
             graph.ClearGraph();
             Assert.Equal(0u, graph.NodeCount);
             Assert.Equal(0u, graph.EdgeCount);
@@ -113,6 +118,7 @@ namespace ZalmeVan.Tests
             graph.AddDirectedEdge(a, b, 2);
             graph.Compute(Graph.ComputeType.CPU);
             Assert.Equal(2f, graph.GetPathLength(a, b));
+            graph.Dispose();
             graph.Dispose();
             Assert.Empty(a.OutgoingEdges);
             Assert.Empty(b.IncomingEdges);

@@ -124,6 +124,13 @@ namespace ZalmeVan.Tests
                 view.Up(MouseButtons.Right, 70, 50);
                 Assert.True(view.Camera.Position.X > 0);
                 Assert.Equal(0, view.Camera.Position.Y, 6);
+
+                // The 3D camera has not drawn yet, so no point of the plane lies under the cursor.
+                view.CameraChange();
+                view.Down(MouseButtons.Right, 70, 50);
+                Cursor.Position = new Point(90, 60);
+                view.Move(MouseButtons.Right, 90, 60);
+                Assert.Equal(0, view.Camera.Position.X, 6);
             });
         }
 
@@ -147,15 +154,25 @@ namespace ZalmeVan.Tests
             }, 300, 200);
         }
 
+        class Dragged : GPolygon
+        {
+            public Vector2d? Moved;
+            public Dragged(Poly2D poly) : base(poly) { }
+            public override void MouseMove(MouseEventArgs e, Vector2d point) => Moved = point;
+        }
+
         [Fact]
         public void LeftClickReachesTheInteractObjects()
         {
             Show(view =>
             {
-                view.AllObjectsList.ObjectsToInteract.Add(Square(-10, -10, 20));
+                var square = new Dragged(Square(-10, -10, 20).Poly);
+                view.AllObjectsList.ObjectsToInteract.Add(square);
                 view.MouseMode = "Draw";
                 view.Down(MouseButtons.Left, 100, 100);
-                view.Up(MouseButtons.Left, 100, 100);
+                view.Move(MouseButtons.Left, 110, 100);
+                Assert.NotNull(square.Moved);
+                view.Up(MouseButtons.Left, 110, 100);
                 Assert.True(view.AllObjectsList.ObjectsToInteract.FoundInteractObj());
 
                 view.Down(MouseButtons.Left, 10, 10);

@@ -84,6 +84,7 @@ namespace ZalmeVan.Tests
             var twister = new MersenneTwister(5489);
             Assert.Equal(new uint[] { 3499211612, 581869302, 3890346734, 3586334585, 545404204 },
                 Enumerable.Range(0, 5).Select(i => twister.NextUnsigned()).ToArray());
+            Assert.Equal(3499211612 + int.MinValue, new MersenneTwister(5489).Next(int.MinValue, int.MaxValue));
 
             var bounded = new MersenneTwister(1);
             var draws = Enumerable.Range(0, 200).Select(i => bounded.Next(2)).ToList();

@@ -27,6 +27,16 @@ namespace ZalmeVan.Tests
             broker.PostNotification("broker-test", sender, data);
             Assert.Equal(new[] { "second" }, calls);
 
+            // A handler that unregisters itself while it runs leaves the later ones running.
+            NotificationHandler once = null;
+            once = (s, d) => { calls.Add("once"); broker.Unregister(once, "broker-test"); };
+            broker.Register(once, "broker-test");
+            broker.Register(first, "broker-test");
+            calls.Clear();
+            broker.PostNotification("broker-test", sender, data);
+            Assert.Equal(new[] { "second", "once", "first" }, calls);
+            broker.Unregister(first, "broker-test");
+
             calls.Clear();
             broker.PostNotification("nobody-registered");
             Assert.Empty(calls);

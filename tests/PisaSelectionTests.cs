@@ -59,6 +59,18 @@ namespace ZalmeVan.Tests
         public void SpamKeepsTheNonDominated()
         {
             SelectsTheFrontAndGoesOn(new SPAM(2, 4, 2));
+
+            // The selector reads its parameter file with a decimal point, whatever the culture.
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                Assert.Equal("1.2", new SPAM(2, 4, 2).GetParams()["bound"]);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
     }
 }

@@ -79,7 +79,7 @@ namespace ZalmeVan.Tests
                 var climb = new InstructionTreePisa(0, street, border);
                 climb.Nodes.Clear();
                 climb.Nodes.AddRange(new[] { Node(0, -1, 0, 4, 500, 490), Node(1, 0, 20, 4) });
-                var steep = new StreetPattern(border, null, topography, new List<Func<Vector2d, Vector2d, Vector2d>>());
+                var steep = new StreetPattern(border, null, topography);
                 steep.GrowStreetPatternNew(climb, street);
                 Assert.Equal(5, steep.QGraph.EdgeCount);
             }
@@ -155,6 +155,36 @@ namespace ZalmeVan.Tests
         }
 
         [Fact]
+        public void BasicGrowthKeepsItsLimits()
+        {
+            int maxChilds = ControlParameters.MaxChilds, maxSlope = ControlParameters.MaxSlope;
+            try
+            {
+                // No border and no custom functions: the streets that climb north of y = 500 are refused.
+                var topography = new[,] { { new Vector3d(250, 250, 0), new Vector3d(750, 250, 0) }, { new Vector3d(250, 750, 1000), new Vector3d(750, 750, 1000) } };
+                ControlParameters.MaxSlope = 60;
+                var open = new StreetPattern(null, null, topography);
+                open.AddEdge(new PointD(500, 300), new PointD(500, 400));
+                for (int i = 0; i < 10; i++)
+                    open.GrowStreetPatternBasic();
+                Assert.True(open.Graph.Nodes.Count() > 3);
+                Assert.All(open.Graph.Nodes, p => Assert.True(p.Y < 500, p.ToString()));
+
+                // Right-hand symmetry grows from both ends, the end's turn being negated.
+                var symmetric = new StreetPattern(4, 10, 0, 80, 200, 110, false, true, null);
+                symmetric.AddEdge(new PointD(0, 0), new PointD(100, 0));
+                for (int i = 0; i < 20; i++)
+                    symmetric.GrowStreetPatternBasic();
+                Assert.True(symmetric.Graph.Nodes.Count() > 4);
+            }
+            finally
+            {
+                ControlParameters.MaxChilds = maxChilds;
+                ControlParameters.MaxSlope = maxSlope;
+            }
+        }
+
+        [Fact]
         public void CleanUpMergesNearVertices()
         {
             int minDistance = ControlParameters.MinDistance;
@@ -167,6 +197,19 @@ namespace ZalmeVan.Tests
                 pattern.CleanUpSubdiv();
                 Assert.Equal(3, pattern.Graph.Vertices.Count);
                 Assert.True(pattern.Graph.Contains(new PointD(101.5, 0)));
+
+                // Two vertices joined by a short street merge in one pass of the point cleaner.
+                var joined = new StreetPattern(Square(1000));
+                joined.AddEdge(new PointD(100, -100), new PointD(100, 0));
+                joined.AddEdge(new PointD(100, 0), new PointD(103, 0));
+                joined.AddEdge(new PointD(103, 0), new PointD(103, 100));
+                var shortStreet = new StreetPattern(Square(1000)) { QGraph = Streets(100, -100, 100, 0, 100, 0, 103, 0, 103, 0, 103, 100) };
+                const System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                typeof(StreetPattern).GetMethod("CleanNearPointsToPointsSubdiv", hidden).Invoke(joined, null);
+                typeof(StreetPattern).GetMethod("CleanNearPointsToPoints", hidden).Invoke(shortStreet, null);
+                Assert.Equal(3, joined.Graph.Vertices.Count);
+                Assert.Equal(3, shortStreet.QGraph.VertexCount);
+                Assert.Equal(2, shortStreet.QGraph.EdgeCount);
 
                 // Three streets stored towards the junction (100, 0), one towards the end (105, 5) near it.
                 var junction = new StreetPattern(Square(1000));
@@ -247,6 +290,13 @@ namespace ZalmeVan.Tests
             StreetPatternAbsoluteAngle.Snapping(near);
             Assert.Equal(3, near.VertexCount);
             Assert.Equal(2, near.EdgeCount);
+
+            // (10, 0) takes (10.08, 0); (10.16, 0), 0.16 away from it, stays.
+            var three = Streets(10.08, 0, 10.08, 10, 10.16, 0, 20, 0, 10, 0, 0, 0);
+            StreetPatternAbsoluteAngle.Snapping(three);
+            Assert.Equal(5, three.VertexCount);
+            Assert.Equal(3, three.EdgeCount);
+            Assert.True(three.ContainsEdge(new Vector2d(10, 0), new Vector2d(10.08, 10)));
         }
     }
 }

@@ -60,9 +60,10 @@ namespace ZalmeVan.CommunicateToLucy
             List<NotificationHandler> handlers;
             if (subscriptionList.TryGetValue(notificationName, out handlers))
             {
-                // Handlers run in registration order; an unregistered name posts nothing, and an
+                // Handlers run in registration order over a copy of the list, so a handler may
+                // register or unregister during the post; an unregistered name posts nothing, and an
                 // exception from one handler stops the rest.
-                handlers.ForEach(o => o(sender, userInfo));
+                new List<NotificationHandler>(handlers).ForEach(o => o(sender, userInfo));
             }
         }
     }

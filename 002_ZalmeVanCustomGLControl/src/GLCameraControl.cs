@@ -279,9 +279,9 @@ namespace ZalmeVan.CustomGLControl
             Vector3D aktwXYPtn;
             Vector2D aktwXYPtn2;
 
+            _lastMouseLocation = new Vector3D(Cursor.Position.X, Cursor.Position.Y, 0.0);
             if (MouseMode == "ScreenMove")
             {
-                _lastMouseLocation = new Vector3D(Cursor.Position.X, Cursor.Position.Y, 0.0);
                 if (System.Windows.Forms.MouseButtons.Right == e.Button)
                 {
                     _panRotate = false;
@@ -348,6 +348,8 @@ namespace ZalmeVan.CustomGLControl
                 Point point = PointToClient(Cursor.Position);
                 old = this.Camera.GetPointXYPtn(lastPoint.X, lastPoint.Y);
                 neu = this.Camera.GetPointXYPtn(point.X, point.Y);
+                if (old == null || neu == null)
+                    return;
 
                 rayTrace2 = (neu.X - old.X);
                 rayTrace1 = (neu.Y - old.Y);

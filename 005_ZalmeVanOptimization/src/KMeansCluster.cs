@@ -60,8 +60,8 @@ namespace ZalmeVan.Optimization
                         clusterCount = random.Next(parameters.ClustersMin, parameters.ClustersMax + 1);
                     }
                     var tmpCluster = KMeans(graph, parameters.Iterations, clusterCount);
-                    Interlocked.Increment(ref syncProgress);
-                    parameters.ProgressBar?.Report((int)(percent * (syncProgress)));
+                    int done = Interlocked.Increment(ref syncProgress);
+                    parameters.ProgressBar?.Report((int)(percent * done));
                     Interlocked.Exchange(ref innerSyncProgress, 0);
                     return tmpCluster;
                 }).AsSequential().MinBy(costAndCluster => costAndCluster.Item1);
@@ -76,9 +76,10 @@ namespace ZalmeVan.Optimization
                     // Progress<T> delivers reports through the synchronization context captured at
                     // construction, so these wrappers route iteration updates onto the context
                     // that created them.
+                    int tryIndex = i;
                     IProgress<int> iterationsProgressBar = new Progress<int>((value) =>
                     {
-                        parameters.ProgressBar?.Report((int)(percent * i + iterationsPercent));
+                        parameters.ProgressBar?.Report((int)(percent * tryIndex + iterationsPercent * value));
                     });
                     IProgress<IEnumerable<IEnumerable<Vector2d>>> iterationsProgressVisualization = new Progress<IEnumerable<IEnumerable<Vector2d>>>((cluster) =>
                     {

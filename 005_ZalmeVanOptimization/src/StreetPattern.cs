@@ -550,14 +550,14 @@ namespace ZalmeVan.Optimization
                 cleanIt++;
             }
 
-            if (_topoPoints != null && _cusomFunctions.Count == 0 && !isBorderEdge && ControlParameters.MaxSlope < Int32.MaxValue){
+            if (_topoPoints != null && (_cusomFunctions == null || _cusomFunctions.Count == 0) && !isBorderEdge && ControlParameters.MaxSlope < Int32.MaxValue){
                 double hDiff = ComputeHeightDifference(parentPt, newPt);
                 double curDist = GeoAlgorithms2D.DistancePoints(parentPt, newPt);
                 if (curDist>0 && Math.Abs(GeoAlgorithms2D.RadianToDegree(Math.Atan(hDiff / curDist))) > ControlParameters.MaxSlope){
                     nodeAdded = false;
                 }
             }
-            if (nodeAdded | hasIntersect){
+            if (nodeAdded){
                 if (isBorderEdge && curInstructNode != null)
                 {
                     curInstructNode.Closed = true;
@@ -793,7 +793,7 @@ namespace ZalmeVan.Optimization
                                 if (nodeAdded)
                                 {
                                     if(!_refNodes.ContainsKey(parentPt)){
-                                        return;
+                                        continue;
                                     }
                                     PointD newPt = GeoAlgorithms2D.RotatePoint(parentPt.ToVector2D(), lastPt.ToVector2D(), 
                                         GeoAlgorithms2D.DegreeToRadian(angleToGrow + curInstructNode.Angle)).ToPointD();
@@ -928,6 +928,9 @@ namespace ZalmeVan.Optimization
                     break;
                 }
             }
+            if (pNode == null){
+                return false;
+            }
 
             double maxAngle = 0;
             double angleToGrow = 0;
@@ -983,10 +986,10 @@ namespace ZalmeVan.Optimization
                 }
                 int rotRad = _refNodes[parentPt].AngleToGrow;
                 if (_rotSymmetryR){
-                    angleToGrow = (0.017453292519943295) * (angleToGrow + InstructionTreePisa.Rnd.Next(rotRad));
+                    angleToGrow = (0.017453292519943295) * (angleToGrow + InstructionTreePisa.Rnd.Next(Math.Min(0, rotRad), Math.Max(0, rotRad)));
                 }
                 else if (_rotSymmetryL){
-                    angleToGrow = (0.017453292519943295) * (rotRad - InstructionTreePisa.Rnd.Next(rotRad));
+                    angleToGrow = (0.017453292519943295) * (rotRad - InstructionTreePisa.Rnd.Next(Math.Min(0, rotRad), Math.Max(0, rotRad)));
                 }
                 else{
                     angleToGrow = (0.017453292519943295) * (angleToGrow + rotRad);
@@ -1016,7 +1019,7 @@ namespace ZalmeVan.Optimization
                         intersectingNodes.Add(newPt);
                     }
                 }
-                if (_topoPoints != null && _cusomFunctions.Count > 0 && ControlParameters.MaxSlope < Int32.MaxValue)
+                if (_topoPoints != null && (_cusomFunctions == null || _cusomFunctions.Count == 0) && ControlParameters.MaxSlope < Int32.MaxValue)
                 {
                     double hDiff = ComputeHeightDifference(parentPt.ToVector2D(), newPt.ToVector2D());
                     double curDist = GeoAlgorithms2D.DistancePoints(parentPt.ToVector2D(), newPt.ToVector2D());
@@ -1183,7 +1186,7 @@ namespace ZalmeVan.Optimization
             bool added = false;
             int key, edgeId;
             bool outBorder = false;
-            if (!_border.ContainsPoint(newPt.ToVector2D())){
+            if (_border != null && !_border.ContainsPoint(newPt.ToVector2D())){
                 outBorder = true;
             }
             if (!outBorder){
@@ -1313,7 +1316,7 @@ namespace ZalmeVan.Optimization
                     List<Vector2d> connectingPts = new List<Vector2d>();
                     foreach (Vector2d firstVert in nearPts){
                         List<Vector2d> firstVertSuccs = QGraph.GetNeighbors(firstVert);
-                        connectingPts.AddRange(firstVertSuccs);
+                        connectingPts.AddRange(firstVertSuccs.Where(p => !nearPts.Contains(p)));
                         foreach (Vector2d secVert in firstVertSuccs){
                             var cutEdge = QGraph.Edges.ToList().Find(x => (x.Source == firstVert && x.Target == secVert) || (x.Source == secVert && x.Target == firstVert));
                             if (cutEdge != null){
@@ -1496,7 +1499,7 @@ namespace ZalmeVan.Optimization
                     var connectingPts = new List<PointD>();
                     foreach (var firstVert in nearPts){
                         var firstVertSuccs = Graph.GetNeighbors(firstVert).ToList();
-                        connectingPts.AddRange(firstVertSuccs);
+                        connectingPts.AddRange(firstVertSuccs.Where(p => !nearPts.Contains(p)));
                         foreach (var secVert in firstVertSuccs){
                             var cutEdge = Graph.FindEdge(firstVert, secVert);
                             {

@@ -171,7 +171,7 @@ namespace ZalmeVan.Optimization
                     continue;
                 }
 
-                foreach (var node in stack.Where(node => DoSnap(current, node)))
+                foreach (var node in stack.Where(node => !deleted.Contains(node) && DoSnap(current, node)))
                 {
                     deleted.Add(node);
 

@@ -45,7 +45,7 @@ namespace ZalmeVan.UrbanPattern
             PolyClipError error;
             Vertices ver = polys[0];
             for (int i = 1; i < polys.Count; i++)
-                YuPengClipper.Union(ver, polys[i], out error);
+                ver = YuPengClipper.Union(ver, polys[i], out error)[0];
 
             float scale = 1.0f;
 

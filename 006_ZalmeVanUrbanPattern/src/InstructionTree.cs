@@ -10,6 +10,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using QuickGraph;
 using Tektosyne.Geometry;
 using ZalmeVan.Geometry;
@@ -438,10 +439,10 @@ namespace ZalmeVan.UrbanPattern
         }
 
         /// <summary>
-        /// Because the method is async void, the call returns before the fitness task completes,
-        /// and FitnessValues keeps the previous list until the awaited result is assigned.
+        /// Evaluates the chromosome with the fitness function and keeps its values; the caller
+        /// awaits the returned task before it reads FitnessValues.
         /// </summary>
-        public async void Evaluate(IMultiFitnessFunction function, bool calculate = true)
+        public async Task Evaluate(IMultiFitnessFunction function, bool calculate = true)
         {
             m_fitness_values = await function.Evaluate(this, calculate);
         }

@@ -319,7 +319,7 @@ namespace ZalmeVan.UrbanPattern
             // with probability 0.25, length 0.25, connectivity 0.5.
             double mutatetype = Rnd.NextDouble();
 
-            for (int i = 0; i < mutationCount; i++)
+            for (int i = 0; i < mutationCount && nodes.Count > 2; i++)
             {
                 // Picks from list position 2 onward, and repeats are possible.
                 InstructionNodeAbsolute node = nodes[Rnd.Next(nodes.Count - 2) + 2];

@@ -148,10 +148,10 @@ namespace ZalmeVan.Geometry
             if (minValue > maxValue)
                 throw new ArgumentOutOfRangeException(
                     "minValue " + minValue, "maxValue " + maxValue);
-            // int plus uint promotes to long, so a negative minValue adds correctly before the
-            // cast back. Example: minValue = −2 and maxValue = 2 give modulo 5, so 0..4, shifted
-            // to −2..2.
-            return (int)(minValue + NextUnsigned() % (uint)(maxValue - minValue + 1));
+            // The range size is taken as a long, so the whole int range (2^32 values) does not
+            // wrap to zero, and a negative minValue adds correctly before the cast back. Example:
+            // minValue = −2 and maxValue = 2 give modulo 5, so 0..4, shifted to −2..2.
+            return (int)(minValue + NextUnsigned() % ((long)maxValue - minValue + 1));
         }
 
         /// <summary>

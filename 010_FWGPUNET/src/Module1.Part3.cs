@@ -194,7 +194,7 @@ internal unsafe partial class Module1
   internal static uint ComputeAverageSample(TimerImpl* timer)
   {
     int count;
-    if (*(int*)((byte*)timer + TimerSampleCountOffset) <= TimerSampleCapacity)
+    if (*(int*)((byte*)timer + TimerSampleCountOffset) < TimerSampleCapacity)
     {
       count = *(int*)((byte*)timer + TimerSampleIndexOffset);
     }

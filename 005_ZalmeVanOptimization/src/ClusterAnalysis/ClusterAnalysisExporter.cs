@@ -392,7 +392,7 @@ namespace ZalmeVan.Optimization.ClusterAnalysis
             var elementsCount = 0;
             foreach (var a in elements)
             {
-                var index = (int)(a - a % stepSize);
+                var index = (int)(a / stepSize);
                 if (variances.ContainsKey(index))
                     variances[index]++;
                 else
@@ -414,7 +414,7 @@ namespace ZalmeVan.Optimization.ClusterAnalysis
                 variance += tmp * tmp * variances[key];
             }
 
-            return Math.Sqrt(variance);
+            return Math.Sqrt(variance) * stepSize;
         }
     }
 }

@@ -130,6 +130,8 @@ namespace ZalmeVan.Geometry.PlotGeneration
                 res.First == Line2DLocation.Start)
             {
                 p = res.Shared.Value;
+                intersections[intersectionCounter] = p;
+                intersectionCounter++;
                 vertices.Add(p);
             }
             else
@@ -186,6 +188,11 @@ namespace ZalmeVan.Geometry.PlotGeneration
                     preEdge.getLine2DIntersection(_perpParallel).First != Line2DLocation.End &&
                     preEdge.getLine2DIntersection(_perpParallel).First != Line2DLocation.Start)
                 {
+                    if (prelines.Count != 0 && prelines[0] == preEdge)
+                    {
+                        _polygon = new OpenTK.Vector2d[0];
+                        return Line2D.Empty;
+                    }
                     prelines.Add(preEdge);
                     for (int i = 0; i < this.Edges.Length; i++)
                     {
@@ -485,6 +492,10 @@ namespace ZalmeVan.Geometry.PlotGeneration
                             }
 
                         }
+                        else
+                        {
+                            preSections.Add(this.Edges[i]);
+                        }
                     }
                     else
                     {
@@ -550,7 +561,7 @@ namespace ZalmeVan.Geometry.PlotGeneration
         private Polygon[] RectifyPolygonSuccession(OpenTK.Vector2d[][] _polygons)
         {
             OpenTK.Vector2d[] intersections = new OpenTK.Vector2d[2];
-            Polygon[] ret = new Polygon[2];
+            Polygon[] ret = new Polygon[Math.Max(2, _polygons.GetLength(0))];
             int intersectCount = 0;
             bool join = false;
             //find same shared vertices of polygon[0] and [1] (only works with 2 polygons)
@@ -619,6 +630,10 @@ namespace ZalmeVan.Geometry.PlotGeneration
                     ret[0] = new Polygon(_polygons[0]);
                     ret[1] = new Polygon(_polygons[1]);
                 }
+                for (int i = 2; i < ret.Length; i++)
+                {
+                    ret[i] = new Polygon(_polygons[i]);
+                }
             }
             else
             {
@@ -678,6 +693,7 @@ namespace ZalmeVan.Geometry.PlotGeneration
             if (_vertices.Length != 0)
             {
                 this.Bounds = GeoAlgorithms2D.BoundingBoxAdjusted(Vertices);
+                this.minBounds = new Poly2D(GeoAlgorithms2D.MinimalBoundingRectangle(new List<OpenTK.Vector2d>(Vertices)));
             }
         }
 
@@ -742,7 +758,7 @@ namespace ZalmeVan.Geometry.PlotGeneration
 
             pt1 = _clip.FromPolygonToListIntPoint();
             subj.Add(pt1);
-            c.AddPaths(subj, ClipperLib.PolyType.ptClip, true);
+            c.AddPath(pt1, ClipperLib.PolyType.ptClip, true);
 
 
 

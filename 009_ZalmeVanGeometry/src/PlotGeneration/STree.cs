@@ -300,6 +300,8 @@ namespace ZalmeVan.Geometry.PlotGeneration
                     }
 
 
+                    Syntax = string.Empty;
+                    SetSyntax(Roots[i]);
                     Syntaxes[i] = Syntax;
                 }
 
@@ -1258,7 +1260,7 @@ namespace ZalmeVan.Geometry.PlotGeneration
             bool parallel = false;
             if (angle > Math.PI / 2)
             {
-                if (Math.Abs(angle - Math.PI) < epsilon_angle)
+                if (Math.Abs(angle - Math.PI) < epsilon_angle || 2 * Math.PI - angle < epsilon_angle)
                 {
                     parallel = true;
                 }
@@ -1290,7 +1292,7 @@ namespace ZalmeVan.Geometry.PlotGeneration
             bool parallel = false;
             if (angle > Math.PI / 2)
             {
-                if (Math.Abs(angle - Math.PI) < epsilon_angle)
+                if (Math.Abs(angle - Math.PI) < epsilon_angle || 2 * Math.PI - angle < epsilon_angle)
                 {
                     parallel = true;
                 }
@@ -1383,7 +1385,8 @@ namespace ZalmeVan.Geometry.PlotGeneration
 
                     if (curIdx < 0)
                     {
-                        break;
+                        leaves1.Add(Leaves[i]);
+                        continue;
                     }
 
                     leaves1.RemoveAt(curIdx);

@@ -225,6 +225,8 @@ namespace ZalmeVan.Geometry.ReversedSTree
             else
             {
                 intersectionPoint = (Vector2d)intersection.Shared;
+                lineIntersections[lineIntersectionsIdx] = intersectionPoint;
+                lineIntersectionsIdx++;
                 ptsInPolygon.Add(intersectionPoint);
             }
 
@@ -235,6 +237,12 @@ namespace ZalmeVan.Geometry.ReversedSTree
                 while (preEdge.getLine2DIntersection(_perpParallel).First != Line2DLocation.Between && preEdge.getLine2DIntersection(_perpParallel).First != Line2DLocation.End
                         && preEdge.getLine2DIntersection(_perpParallel).First != Line2DLocation.Start)
                 {
+                    if (edgeSection.Count != 0)
+                        if (ReferenceEquals(edgeSection[0], preEdge))
+                        {
+                            _polygon = new Vector2d[0];
+                            return Line2D.Empty;
+                        }
                     edgeSection.Add(preEdge);
 
                     for (int i = 0; i < Edges.Length; i++)
@@ -552,9 +560,17 @@ namespace ZalmeVan.Geometry.ReversedSTree
                             if(two.Length != 0)
                                     splitResult.Add(new Line2D(intersectionPoint, Edges[i].End));
                         }
+                        else
+                            splitResult.Add(Edges[i]);
                     }
                     else
                         splitResult.Add(Edges[i]);
+                }
+
+                if (lineIntersectionPoints.Count < 2)
+                {
+                    _sections = new Line2D[0];
+                    return Line2D.Empty;
                 }
 
                 Line2D sec = new Line2D(lineIntersectionPoints[0], lineIntersectionPoints[1]);
@@ -619,7 +635,7 @@ namespace ZalmeVan.Geometry.ReversedSTree
         private Polygon[] RectifyPolygonSuccession(Vector2d[][] _polygons)
         {
             Vector2d[] commonEdge = new Vector2d[2];
-            Polygon[] polysOut = new Polygon[2];
+            Polygon[] polysOut = new Polygon[Math.Max(2, _polygons.GetLength(0))];
 
             int commonEdgeIDX = 0;
 
@@ -697,6 +713,8 @@ namespace ZalmeVan.Geometry.ReversedSTree
                         polysOut[1] = new Polygon(_polygons[1]);
                     }
                 }
+                for (int i = 2; i < polysOut.Length; i++)
+                    polysOut[i] = new Polygon(_polygons[i]);
             }
             else
             {
@@ -774,6 +792,7 @@ namespace ZalmeVan.Geometry.ReversedSTree
             if (_vertices.Length != 0)
             {
                 Bounds = GeoAlgorithms2D.BoundingBoxAdjusted(Vertices);
+                minBounds = new Poly2D(GeoAlgorithms2D.MinimalBoundingRectangle(new List<Vector2d>(Vertices)));
             }
         }
 
@@ -860,7 +879,7 @@ namespace ZalmeVan.Geometry.ReversedSTree
 
             c = _clip.FromPolygonToListIntPoint();
             paths.Add(c);
-            cpr.AddPaths(paths, PolyType.ptClip, true);
+            cpr.AddPath(c, PolyType.ptClip, true);
 
             cpr.Execute(ClipType.ctXor, solutions, PolyFillType.pftPositive, PolyFillType.pftPositive);
             if (solutions.Count == 0)

@@ -293,6 +293,9 @@ namespace FW_GPU_NET {
 		/// Dispose実装用。
 		/// </summary>
 		private void Dispose_common_() {
+			if (this.disposed) {
+				return;
+			}
 			this.ClearGraph();
 			Graph2.Graph* pGraph = this.m_pGraph;
 			if (pGraph != null) {

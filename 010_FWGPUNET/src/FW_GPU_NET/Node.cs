@@ -194,7 +194,12 @@ namespace FW_GPU_NET {
 				this.Dispose_();
 				return;
 			}
-			this.Dispose_common_();
+			// A finalizer must not throw: a node that still holds edges is only left as it is.
+			try {
+				this.Dispose_common_();
+			}
+			catch (InvalidOperationException) {
+			}
 		}
 
 		/// <summary>
@@ -294,6 +299,7 @@ namespace FW_GPU_NET {
 			Graph2.NodePosition* pNode = this.m_pNode;
 			if (pNode != null) {
 				Module1.delete((void*)pNode);
+				this.m_pNode = null;
 			}
 		}
 	}
@@ -376,6 +382,7 @@ namespace FW_GPU_NET {
 			Graph2.NodeBetweenness* pNode = this.m_pNode;
 			if (pNode != null) {
 				Module1.delete((void*)pNode);
+				this.m_pNode = null;
 			}
 		}
 	}

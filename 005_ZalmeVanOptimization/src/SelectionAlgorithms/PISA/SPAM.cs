@@ -15,7 +15,7 @@ namespace ZalmeVan.Optimization.SelectionAlgorithms.PISA
         public SPAM(int lambda, int mu, int dimension, int seed, double bound, int prefreltype): base(lambda, mu, dimension)
         {
             parameters.Add("seed", seed.ToString());
-            parameters.Add("bound", bound.ToString());
+            parameters.Add("bound", bound.ToString(System.Globalization.CultureInfo.InvariantCulture));
             parameters.Add("prefreltype", prefreltype.ToString());
         }
 
