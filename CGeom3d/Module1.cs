@@ -1,5 +1,5 @@
 /*
- * Part 011's own helpers for vector angles, powers and 3×3 systems (not part 010's Module1).
+ * CGeom3d's own helpers for vector angles, powers and 3×3 systems (not FW_GPU_NET's Module1).
  */
 using System;
 

@@ -1,6 +1,6 @@
 namespace ZalmeVan.Geometry
 {
-    /// <summary>A 3D vector of part 011's geometry, with X, Y and Z over its x, y and z.</summary>
+    /// <summary>A 3D vector of CGeom3d's geometry, with X, Y and Z over its x, y and z.</summary>
     public class Vector3D : CGeom3d.Vec_3d
     {
         public Vector3D()

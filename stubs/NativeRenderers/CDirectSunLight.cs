@@ -1,4 +1,4 @@
-// Stands in for the native GPU direct-sunlight renderer behind part 008, which is not in the tree
+// Stands in for the native GPU direct-sunlight renderer behind DirectSunLightNet, which is not in the tree
 // and is not rebuilt: it keeps its settings and lets the wrapper run, but renders nothing, so every
 // position reads as unlit (0).
 using System.IO;

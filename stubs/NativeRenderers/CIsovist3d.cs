@@ -1,4 +1,4 @@
-// Stands in for the native GPU 3D-isovist cube-map renderer behind part 008, which is not in the
+// Stands in for the native GPU 3D-isovist cube-map renderer behind DirectSunLightNet, which is not in the
 // tree and is not rebuilt: it keeps its resolution and lets the wrapper run, but renders nothing,
 // so every pixel reads as id 0 (no polygon).
 using System.Runtime.InteropServices;

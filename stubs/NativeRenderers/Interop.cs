@@ -1,4 +1,4 @@
-// Stands in for the C runtime memory functions and the native vector type that part 008's wrappers
+// Stands in for the C runtime memory functions and the native vector type that DirectSunLightNet's wrappers
 // use with the native renderers: unmanaged memory from the marshaller.
 using System.Runtime.InteropServices;
 

@@ -1,5 +1,5 @@
 /*
- * The rest of CGeom3d: the Vec_3d constructors and the least-squares plane of a point set.
+ * The Vec_3d constructors and the least-squares plane of a point set.
  */
 using System;
 
