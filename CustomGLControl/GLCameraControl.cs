@@ -6,7 +6,6 @@ using OpenTK.Graphics;
 using OpenTK.Graphics.OpenGL;
 using ZalmeVan.Geometry;
 using ZalmeVan.VisualObjects;
-using Vector2D = OpenTK.Vector2d;
 
 namespace ZalmeVan.CustomGLControl
 {
@@ -277,7 +276,7 @@ namespace ZalmeVan.CustomGLControl
                 return;
 
             Vector3D aktwXYPtn;
-            Vector2D aktwXYPtn2;
+            Vector2d aktwXYPtn2;
 
             _lastMouseLocation = new Vector3D(Cursor.Position.X, Cursor.Position.Y, 0.0);
             if (MouseMode == "ScreenMove")
@@ -302,7 +301,7 @@ namespace ZalmeVan.CustomGLControl
                     if (aktwXYPtn == null)
                         return;
 
-                    aktwXYPtn2 = new Vector2D(aktwXYPtn.X, aktwXYPtn.Y);
+                    aktwXYPtn2 = new Vector2d(aktwXYPtn.X, aktwXYPtn.Y);
 
                     AllObjectsList.ObjectsToInteract.MouseDown(e, aktwXYPtn2);
 
@@ -334,12 +333,12 @@ namespace ZalmeVan.CustomGLControl
             double diffY = Cursor.Position.Y - _lastMouseLocation.Y;
 
             Vector3D aktwXYPtn;
-            Vector2D aktwXYPtn2;
+            Vector2d aktwXYPtn2;
 
             if (System.Windows.Forms.MouseButtons.Right == e.Button)
             {
-                double  rayTrace1;  // Abstand vom Nullpunkt
-                double  rayTrace2;  // Abstand Schnittpunkt
+                double  worldDiffY;  // the drag in world coordinates
+                double  worldDiffX;
 
                 Vector3D old;
                 Vector3D neu;
@@ -351,8 +350,8 @@ namespace ZalmeVan.CustomGLControl
                 if (old == null || neu == null)
                     return;
 
-                rayTrace2 = (neu.X - old.X);
-                rayTrace1 = (neu.Y - old.Y);
+                worldDiffX = (neu.X - old.X);
+                worldDiffY = (neu.Y - old.Y);
 
                 if (Control.ModifierKeys == System.Windows.Forms.Keys.Control)
                 {
@@ -360,7 +359,7 @@ namespace ZalmeVan.CustomGLControl
                     if (this.Camera.Position.z <= 10.0)
                         mfactor = 0.1f;
                     
-                    this.Camera.Position.z *= Convert.ToSingle(1.0 - rayTrace1 * mfactor);
+                    this.Camera.Position.z *= Convert.ToSingle(1.0 - worldDiffY * mfactor);
                 }
                 else if (Control.ModifierKeys == System.Windows.Forms.Keys.Shift && Camera == Camera_3D)                    
                 {
@@ -400,8 +399,8 @@ namespace ZalmeVan.CustomGLControl
                     //
                     // 2D Verschieben
                     CGeom3d.Vec_3d pos = this.Camera.GetCameraPos;
-                    pos.x += rayTrace2; 
-                    pos.y += rayTrace1;
+                    pos.x += worldDiffX; 
+                    pos.y += worldDiffY;
                                        
                     this.Camera.SetPosition(pos.x, pos.y, pos.z);
                 }
@@ -418,7 +417,7 @@ namespace ZalmeVan.CustomGLControl
                 if (aktwXYPtn == null)
                     return;
                
-                aktwXYPtn2 = new Vector2D(aktwXYPtn.X, aktwXYPtn.Y);
+                aktwXYPtn2 = new Vector2d(aktwXYPtn.X, aktwXYPtn.Y);
 
                 AllObjectsList.ObjectsToInteract.MouseMove(e, aktwXYPtn2);
 
@@ -453,7 +452,7 @@ namespace ZalmeVan.CustomGLControl
                 if (aktwXYPtn == null)
                     return;
 
-                Vector2D aktwXYPtn2 = new Vector2D(aktwXYPtn.x, aktwXYPtn.y);
+                Vector2d aktwXYPtn2 = new Vector2d(aktwXYPtn.x, aktwXYPtn.y);
 
                 // POINT in description of object
                 AllObjectsList.ObjectsToDraw.MouseUp(e, aktwXYPtn2);
