@@ -20,22 +20,19 @@ namespace ZalmeVan.Evaluation
             ZalmeVan.Geometry.Tools.CutMinValue(Choice, Fortran.Min(Choice.ToArray()));
             ZalmeVan.Geometry.Tools.Normalize(Choice);
             ZalmeVan.Geometry.Tools.IntervalExtension(Choice, Fortran.Max(Choice.ToArray()));
-            float[,] outputArray = Choice.CopyTo2dArray();
-            return outputArray;
+            return Choice.CopyTo2dArray();
         }
         public float[,] GetNormDistMetricArray()
         {
             ZalmeVan.Geometry.Tools.Normalize(DistMetric);
             ZalmeVan.Geometry.Tools.IntervalExtension(DistMetric, Fortran.Max(DistMetric.ToArray()));
-            float[,] outputArray = DistMetric.CopyTo2dArray();
-            return outputArray;
+            return DistMetric.CopyTo2dArray();
         }
         public float[,] GetNormDistAngleArray()
         {
             ZalmeVan.Geometry.Tools.Normalize(DistAngle);
             ZalmeVan.Geometry.Tools.IntervalExtension(DistAngle, Fortran.Max(DistAngle.ToArray()));
-            float[,] outputArray = DistAngle.CopyTo2dArray();
-            return outputArray;
+            return DistAngle.CopyTo2dArray();
         }
     }
 }
