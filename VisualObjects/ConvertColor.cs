@@ -20,9 +20,9 @@ namespace ZalmeVan.VisualObjects
         /// <returns></returns>
         public static OpenTK.Graphics.Color4 CreateOpenTKColor4(System.Drawing.Color inVal)
         {
-            double r = (double)(inVal.R / 255.0f);
-            double g = (double)(inVal.G / 255.0f);
-            double b = (double)(inVal.B / 255.0f);
+            double r = inVal.R / 255.0f;
+            double g = inVal.G / 255.0f;
+            double b = inVal.B / 255.0f;
             OpenTK.Graphics.Color4 color = new OpenTK.Graphics.Color4((float)r, (float)g, (float)b, 1.0f);
             return color;
         }
@@ -33,9 +33,7 @@ namespace ZalmeVan.VisualObjects
         /// <param name="inVal">Incoming color parameter. This is based on OpenTK's Color4 library.</param>
         public static System.Drawing.Color CreateColor(OpenTK.Graphics.Color4 inVal)
         {
-            System.Drawing.Color desiredTransformation = new System.Drawing.Color();
-            desiredTransformation = System.Drawing.Color.FromArgb(inVal.ToArgb());
-            return desiredTransformation;
+            return System.Drawing.Color.FromArgb(inVal.ToArgb());
         }
 
         /// <summary>
@@ -134,9 +132,9 @@ namespace ZalmeVan.VisualObjects
         /// <returns></returns>
         public static OpenTK.Vector4 CreateColor4(System.Drawing.Color inVal)
         {
-            double r = (double)(inVal.R / 255.0f);
-            double g = (double)(inVal.G / 255.0f);
-            double b = (double)(inVal.B / 255.0f);
+            double r = inVal.R / 255.0f;
+            double g = inVal.G / 255.0f;
+            double b = inVal.B / 255.0f;
             OpenTK.Vector4 color = new OpenTK.Vector4((float)r, (float)g, (float)b, 1.0f);
             return color;
         }
@@ -148,9 +146,7 @@ namespace ZalmeVan.VisualObjects
         /// <returns></returns>
         public static System.Drawing.Color CreateColor4(OpenTK.Vector4 inVal)
         {
-            System.Drawing.Color desiredTransformation = new System.Drawing.Color();
-            desiredTransformation = System.Drawing.Color.FromArgb(System.Convert.ToInt16(inVal.W * 255), System.Convert.ToInt16(inVal.X * 255), System.Convert.ToInt16(inVal.Y * 255), System.Convert.ToInt16(inVal.Z * 255));
-            return desiredTransformation;
+            return System.Drawing.Color.FromArgb(System.Convert.ToInt16(inVal.W * 255), System.Convert.ToInt16(inVal.X * 255), System.Convert.ToInt16(inVal.Y * 255), System.Convert.ToInt16(inVal.Z * 255));
         }
 
 
@@ -292,9 +288,9 @@ namespace ZalmeVan.VisualObjects
         /// <returns></returns>
         public static Vector4 CreateFFColor(System.Drawing.Color inVal)
         {
-            double r = (double)(inVal.R / 255.0f);
-            double g = (double)(inVal.G / 255.0f);
-            double b = (double)(inVal.B / 255.0f);
+            double r = inVal.R / 255.0f;
+            double g = inVal.G / 255.0f;
+            double b = inVal.B / 255.0f;
             Vector4 color = new Vector4((float)r, (float)g, (float)b, 1.0f);
             return color;
 
@@ -307,9 +303,7 @@ namespace ZalmeVan.VisualObjects
         /// <returns></returns>
         public static System.Drawing.Color CreateColor(Vector4 inVal)
         {
-            System.Drawing.Color desiredTransformation = new System.Drawing.Color();
-            desiredTransformation = System.Drawing.Color.FromArgb(System.Convert.ToInt16(inVal.W * 255), System.Convert.ToInt16(inVal.X * 255), System.Convert.ToInt16(inVal.Y * 255), System.Convert.ToInt16(inVal.Z * 255));
-            return desiredTransformation;
+            return System.Drawing.Color.FromArgb(System.Convert.ToInt16(inVal.W * 255), System.Convert.ToInt16(inVal.X * 255), System.Convert.ToInt16(inVal.Y * 255), System.Convert.ToInt16(inVal.Z * 255));
         }
         #endregion
     }
