@@ -7,13 +7,13 @@ namespace ZalmeVan.Isovist2D
     {
         public static double[] ToArray(List<Dictionary<AnalysisMeasure, double>> results, AnalysisMeasure measure)
         {
-            double[] floatArray = new double[results.Count];
+            double[] values = new double[results.Count];
             for (int i = 0; i < results.Count; i++)
             {
-                floatArray[i] = results[i][measure];
+                values[i] = results[i][measure];
             }
 
-            return floatArray;
+            return values;
         }
     }
 }
