@@ -41,8 +41,7 @@ namespace DirectSunLightNet
             // heap as ANSI and is only valid until it is freed after the call.
             sbyte* nameNative = (sbyte*)Marshal.StringToHGlobalAnsi(name).ToPointer();
             bool bResult = m_pDirectSunLight->SetHDRImage(nameNative);
-            IntPtr intPtr = new IntPtr(nameNative);
-            Marshal.FreeHGlobal(intPtr); 
+            Marshal.FreeHGlobal(new IntPtr(nameNative));
     
             return bResult;
         }
@@ -71,7 +70,7 @@ namespace DirectSunLightNet
              {
                  // Each position is converted to TVec3d and copied field by field, because the
                  // managed and native vector types differ.
-                 TVec3d position = (TVec3d)pPosition[i];
+                 TVec3d position = pPosition[i];
                  pPositionTmp[i].x  = position.x;
                  pPositionTmp[i].y  = position.y;
                  pPositionTmp[i].z  = position.z;
