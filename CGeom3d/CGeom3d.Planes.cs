@@ -64,7 +64,7 @@ public partial class CGeom3d
 		fixed (double* a = centred)
 		fixed (double* kp = k)
 		{
-			ComputeKMatrix((uint)count, a, (e.h*)kp);
+			ComputeKMatrix((uint)count, a, (KMatrixCell*)kp);
 		}
 		double[] n = SmallestEigenvector(k);
 		// Orient the normal by the turning sense of the first loop (right-hand rule, Newell).

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using PureGeom3d;
 using Tess;
 
 public partial class CGeom3d : IDisposable
@@ -15,8 +14,7 @@ public partial class CGeom3d : IDisposable
 			x = b.x;
 			y = b.y;
 			z = b.z;
-			TVec3d copy = new TVec3d((TVec3d)this);
-			a = new Vec_3d(copy);
+			a = new Vec_3d(this);
 		}
 
 		public static Vec_3d operator +(Vec_3d a, Vec_3d b)
@@ -51,8 +49,7 @@ public partial class CGeom3d : IDisposable
 
 		public static double imul(Vec_3d a, Vec_3d b)
 		{
-			TVec3d baseVector = a;
-			return baseVector.imul(b);
+			return a.imul(b);
 		}
 
 		public double imul(Vec_3d b)
@@ -99,25 +96,23 @@ public partial class CGeom3d : IDisposable
 		public virtual int CompareTo(object other)
 		{
 			Vec_3d otherVec = other as Vec_3d;
-			double thisX = x;
-			double otherX = otherVec.x;
-			if (!(thisX < otherX))
+			if (!(x < otherVec.x))
 			{
-				if (thisX == otherX && y < otherVec.y)
+				if (x == otherVec.x && y < otherVec.y)
 				{
 					return -1;
 				}
-				if (thisX == otherX && y == otherVec.y && z < otherVec.z)
+				if (x == otherVec.x && y == otherVec.y && z < otherVec.z)
 				{
 					return -1;
 				}
-				if (!(thisX > otherX))
+				if (!(x > otherVec.x))
 				{
-					if (thisX == otherX && y > otherVec.y)
+					if (x == otherVec.x && y > otherVec.y)
 					{
 						return 1;
 					}
-					if (thisX == otherX && y == otherVec.y && z > otherVec.z)
+					if (x == otherVec.x && y == otherVec.y && z > otherVec.z)
 					{
 						return 1;
 					}
@@ -408,8 +403,7 @@ public partial class CGeom3d : IDisposable
 			L.v.Normalize();
 			Plane_PN_3d(new Vec_3d(0.0, 0.0, 0.0), L.v, plane);
 			Point_LS_3d(L, plane, foot);
-			TVec3d copy = new TVec3d(foot);
-			L.p = new Vec_3d(copy);
+			L.p = new Vec_3d(foot);
 		}
 	}
 
@@ -642,7 +636,7 @@ public partial class CGeom3d : IDisposable
 
 	public static void Rot_X_3d(Vec_3d P, double sinwx, double coswx)
 	{
-		Vec_3d original = new Vec_3d(new TVec3d(P));
+		Vec_3d original = new Vec_3d(P);
 		P.x = original.x;
 		P.y = original.y * coswx - original.z * sinwx;
 		P.z = original.y * sinwx + original.z * coswx;
@@ -650,7 +644,7 @@ public partial class CGeom3d : IDisposable
 
 	public static void Rot_Y_3d(Vec_3d P, double sinwy, double coswy)
 	{
-		Vec_3d original = new Vec_3d(new TVec3d(P));
+		Vec_3d original = new Vec_3d(P);
 		P.x = original.z * sinwy + original.x * coswy;
 		P.y = original.y;
 		P.z = original.z * coswy - original.x * sinwy;
@@ -658,7 +652,7 @@ public partial class CGeom3d : IDisposable
 
 	public static void Rot_Z_3d(Vec_3d P, double sinwz, double coswz)
 	{
-		Vec_3d original = new Vec_3d(new TVec3d(P));
+		Vec_3d original = new Vec_3d(P);
 		P.x = original.x * coswz - original.y * sinwz;
 		P.y = original.x * sinwz + original.y * coswz;
 		P.z = original.z;
@@ -741,10 +735,8 @@ public partial class CGeom3d : IDisposable
 		Vec_3d offsetVec = new Vec_3d(offset);
 		if (Math.Sqrt(offsetVec.Value2()) > Punktmindestabstand)
 		{
-			double offsetSquared = offsetVec.Value2();
-			double along = Module1.cos(segmentVec, offsetVec) * Math.Sqrt(offsetSquared);
-			double offsetSquared2 = offsetVec.Value2();
-			double across = Module1.sin(segmentVec, offsetVec) * Math.Sqrt(offsetSquared2);
+			double along = Module1.cos(segmentVec, offsetVec) * Math.Sqrt(offsetVec.Value2());
+			double across = Module1.sin(segmentVec, offsetVec) * Math.Sqrt(offsetVec.Value2());
 			return along >= 0.0 - Punktmindestabstand && along <= Math.Sqrt(segmentVec.Value2()) + Punktmindestabstand && across <= Punktmindestabstand;
 		}
 		return true;
@@ -765,10 +757,8 @@ public partial class CGeom3d : IDisposable
 		Vec_3d offsetVec = new Vec_3d(offset);
 		if (Math.Sqrt(offsetVec.Value2()) > Punktmindestabstand)
 		{
-			double offsetSquared = offsetVec.Value2();
-			double along = Module1.cos(segmentVec, offsetVec) * Math.Sqrt(offsetSquared);
-			double offsetSquared2 = offsetVec.Value2();
-			double across = Module1.sin(segmentVec, offsetVec) * Math.Sqrt(offsetSquared2);
+			double along = Module1.cos(segmentVec, offsetVec) * Math.Sqrt(offsetVec.Value2());
+			double across = Module1.sin(segmentVec, offsetVec) * Math.Sqrt(offsetVec.Value2());
 			return along >= Punktmindestabstand && along <= Math.Sqrt(segmentVec.Value2()) - Punktmindestabstand && across <= Punktmindestabstand;
 		}
 		return false;
@@ -818,8 +808,7 @@ public partial class CGeom3d : IDisposable
 			ComputePlane(PV, planePoint, normal);
 			normal.Normalize();
 		}
-		TVec3d copy = new TVec3d(normal);
-		erg = new Vec_3d(copy);
+		erg = new Vec_3d(normal);
 	}
 
 	public static void GetNormale(ref Vec_3d erg, Vec_3d[][] points)
@@ -828,8 +817,7 @@ public partial class CGeom3d : IDisposable
 		Vec_3d planePoint = new Vec_3d();
 		ComputePlane(points, planePoint, normal);
 		normal.Normalize();
-		TVec3d copy = new TVec3d(normal);
-		erg = new Vec_3d(copy);
+		erg = new Vec_3d(normal);
 	}
 
 	public static double AreaSphereTriangle(Vec_3d P1, Vec_3d P2, Vec_3d P3, Vec_3d Mittelpunkt)
@@ -1012,7 +1000,7 @@ public partial class CGeom3d : IDisposable
 		TVec3d cross = default(TVec3d);
 		Vec_3d polyNormal = default(Vec_3d);
 		GetNormale(ref polyNormal, poly);
-		Vec_3d normal = new Vec_3d(new TVec3d(polyNormal));
+		Vec_3d normal = new Vec_3d(polyNormal);
 		Vec_3d axisX = new Vec_3d();
 		Vec_3d axisY = new Vec_3d();
 		Vekt_Rectangular(normal, axisX);
@@ -1096,14 +1084,14 @@ public partial class CGeom3d : IDisposable
 		}
 	}
 
-	public static unsafe void ComputeKMatrix(uint size, double* A, e.h* K)
+	public static unsafe void ComputeKMatrix(uint size, double* A, KMatrixCell* K)
 	{
 		double* rowStart = A;
-		e.h* target = K;
+		KMatrixCell* target = K;
 		for (uint row = 3u; row > 0; row--)
 		{
 			double* columnStart = A;
-			e.h* cell = target;
+			KMatrixCell* cell = target;
 			for (uint column = 3u; column > 0; column--)
 			{
 				*(double*)cell = 0.0;
@@ -1118,7 +1106,7 @@ public partial class CGeom3d : IDisposable
 						left += 3;
 					}
 				}
-				cell = (e.h*)((byte*)cell + 8);
+				cell = (KMatrixCell*)((byte*)cell + 8);
 				columnStart++;
 			}
 			target = cell;

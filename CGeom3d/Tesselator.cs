@@ -8,15 +8,8 @@ using System.Runtime.InteropServices;
 using Poly2Tri;
 
 /// <summary>An 8-byte matrix cell, as CGeom3d.ComputeKMatrix writes it.</summary>
-public static class e
-{
-	[StructLayout(LayoutKind.Sequential, Size = 8)]
-	public struct h
-	{
-	}
-}
-
-namespace PureGeom3d
+[StructLayout(LayoutKind.Sequential, Size = 8)]
+public struct KMatrixCell
 {
 }
 
