@@ -39,10 +39,10 @@ namespace FW_GPU_NET {
 		/// </summary>
 		public float Cost {
 			get {
-				return *(float*)((int*)this.m_pEdge + 2);
+				return this.m_pEdge->Cost;
 			}
 			set {
-				*(float*)((int*)this.m_pEdge + 2) = value;
+				this.m_pEdge->Cost = value;
 			}
 		}
 
@@ -70,12 +70,12 @@ namespace FW_GPU_NET {
 		public uint UsedCount {
 			get {
 				Graph2.Edge* pEdge = this.m_pEdge;
-				uint num = (uint)(*((int*)pEdge + 3));
-				Graph2.Edge* pReverseEdge = Module1.FindEdge(*((int*)pEdge + 1), *(int*)pEdge);
+				uint count = (uint)pEdge->UsedCount;
+				Graph2.Edge* pReverseEdge = Module1.FindEdge(pEdge->EndId, pEdge->StartId);
 				if (pReverseEdge != null) {
-					num += (uint)(*((int*)pReverseEdge + 3));
+					count += (uint)pReverseEdge->UsedCount;
 				}
-				return num;
+				return count;
 			}
 		}
 
@@ -84,7 +84,7 @@ namespace FW_GPU_NET {
 		/// </summary>
 		public uint DirectedUsedCount {
 			get {
-				return (uint)(*((int*)this.m_pEdge + 3));
+				return (uint)this.m_pEdge->UsedCount;
 			}
 		}
 

@@ -24,7 +24,7 @@ namespace FW_GPU_NET {
 
 		public Graph() {
 			this.disposed = false;
-			Graph2.Graph* ptr = (Graph2.Graph*)Module1.@new(68u);
+			Graph2.Graph* ptr = (Graph2.Graph*)Module1.@new((uint)sizeof(Graph2.Graph));
 			bool constructed = false;
 			Graph2.Graph* graph;
 			try {
@@ -33,7 +33,7 @@ namespace FW_GPU_NET {
 			}
 			finally {
 				if (!constructed) {
-					Module1.delete((void*)ptr);
+					Module1.delete(ptr);
 				}
 			}
 			this.m_pGraph = graph;
@@ -68,9 +68,9 @@ namespace FW_GPU_NET {
 				}
 			}
 			this.m_vEdges.Clear();
-			foreach (Node current2 in this.m_vNodes) {
-				if (current2 != null) {
-					current2.Dispose();
+			foreach (Node current in this.m_vNodes) {
+				if (current != null) {
+					current.Dispose();
 				}
 			}
 			this.m_vNodes.Clear();
@@ -82,12 +82,12 @@ namespace FW_GPU_NET {
 		/// <param name="max_path_length"></param>
 		/// <param name="computeType"></param>
 		public int Compute(Graph.ComputeType computeType, float max_path_length) {
-			int num = 1;
+			int passes = 1;
 			switch (computeType) {
 			case Graph.ComputeType.CPU:
 				Module1.InitializePaths(this.m_pGraph);
 				while (Module1.RelaxPaths(this.m_pGraph)) {
-					num++;
+					passes++;
 				}
 				break;
 			case Graph.ComputeType.CPU_DIJKSTRA_ORIGINAL:
@@ -100,7 +100,7 @@ namespace FW_GPU_NET {
 				Module1.ComputeShortestPaths(this.m_pGraph);
 				break;
 			}
-			return num;
+			return passes;
 		}
 
 		/// <summary>
@@ -134,11 +134,11 @@ namespace FW_GPU_NET {
 		/// </summary>
 		public Node[] Nodes {
 			get {
-				uint index = 0u;
+				int index = 0;
 				Node[] result = new Node[this.m_vNodes.Count];
 				foreach (Node current in this.m_vNodes) {
-					result[(int)index] = current;
-					index += 1u;
+					result[index] = current;
+					index++;
 				}
 				return result;
 			}
@@ -149,11 +149,11 @@ namespace FW_GPU_NET {
 		/// </summary>
 		public Edge[] Edges {
 			get {
-				uint index = 0u;
+				int index = 0;
 				Edge[] result = new Edge[this.m_vEdges.Count];
 				foreach (Edge current in this.m_vEdges) {
-					result[(int)index] = current;
-					index += 1u;
+					result[index] = current;
+					index++;
 				}
 				return result;
 			}
@@ -165,9 +165,7 @@ namespace FW_GPU_NET {
 		/// <param name="pTo"></param>
 		/// <param name="pFrom"></param>
 		public float GetPathLength(Node pFrom, Node pTo) {
-			Graph2.Node* baseTo = pTo.GetBaseNode();
-			Graph2.Node* baseFrom = pFrom.GetBaseNode();
-			return Module1.GetShortestDistance(this.m_pGraph, *(int*)baseFrom, *(int*)baseTo);
+			return Module1.GetShortestDistance(this.m_pGraph, pFrom.GetBaseNode()->Id, pTo.GetBaseNode()->Id);
 		}
 
 		/// <summary>
@@ -175,15 +173,13 @@ namespace FW_GPU_NET {
 		/// </summary>
 		/// <param name="pFrom"></param>
 		public float GetAllPathLength(Node pFrom) {
-			float num = 0f;
+			float sum = 0f;
 			foreach (Node current in this.m_vNodes) {
 				if (current != pFrom) {
-					Graph2.Node* baseNode = current.GetBaseNode();
-					Graph2.Node* baseNode2 = pFrom.GetBaseNode();
-					num += Module1.GetShortestDistance(this.m_pGraph, *(int*)baseNode2, *(int*)baseNode);
+					sum += Module1.GetShortestDistance(this.m_pGraph, pFrom.GetBaseNode()->Id, current.GetBaseNode()->Id);
 				}
 			}
-			return num;
+			return sum;
 		}
 
 		/// <summary>
@@ -300,7 +296,7 @@ namespace FW_GPU_NET {
 			Graph2.Graph* pGraph = this.m_pGraph;
 			if (pGraph != null) {
 				Module1.DestructGraph(pGraph);
-				Module1.delete((void*)pGraph);
+				Module1.delete(pGraph);
 			}
 		}
 	}

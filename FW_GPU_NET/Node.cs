@@ -55,7 +55,7 @@ namespace FW_GPU_NET {
 		/// </summary>
 		public uint ID {
 			get {
-				return (uint)(*(int*)this.m_pNode);
+				return (uint)this.m_pNode->Id;
 			}
 		}
 
@@ -94,7 +94,7 @@ namespace FW_GPU_NET {
 		/// </summary>
 		public uint UsedCount {
 			get {
-				return (uint)(*(int*)((int*)this.m_pNode + 5));
+				return (uint)this.m_pNode->UsedCount;
 			}
 		}
 
@@ -103,7 +103,7 @@ namespace FW_GPU_NET {
 		/// </summary>
 		public uint UsedStepSum {
 			get {
-				return (uint)(*(int*)((int*)this.m_pNode + 6));
+				return (uint)this.m_pNode->UsedStepSum;
 			}
 		}
 
@@ -159,13 +159,11 @@ namespace FW_GPU_NET {
 		/// </summary>
 		/// <param name="pBaseNextNode"></param>
 		public Edge FindNextEdge(Graph2.Node* pBaseNextNode) {
-			Edge found;
 			foreach (Edge current in this.m_vOutgoingEdges) {
 				if (current.End.m_pNode != pBaseNextNode) {
 					continue;
 				}
-				found = current;
-				return found;
+				return current;
 			}
 			return null;
 		}
@@ -237,21 +235,21 @@ namespace FW_GPU_NET {
 		/// <param name="y"></param>
 		/// <param name="pNode"></param>
 		public NodePosition(Node pNode, double x, double y) {
-			Graph2.NodePosition* ptr = (Graph2.NodePosition*)Module1.@new(24u);
+			Graph2.NodePosition* ptr = (Graph2.NodePosition*)Module1.@new((uint)sizeof(Graph2.NodePosition));
 			bool constructed = false;
 			Graph2.NodePosition* position;
 			try {
 				if (ptr != null) {
-					*(Graph2.Node**)ptr = pNode.GetBaseNode();
-					*(double*)((int*)ptr + 2) = x;
-					*(double*)((int*)ptr + 4) = y;
+					ptr->Node = pNode.GetBaseNode();
+					ptr->X = x;
+					ptr->Y = y;
 				}
 				position = ptr;
 				constructed = true;
 			}
 			finally {
 				if (!constructed) {
-					Module1.delete((void*)ptr);
+					Module1.delete(ptr);
 				}
 			}
 			this.m_pNode = position;
@@ -268,14 +266,14 @@ namespace FW_GPU_NET {
 		/// X座標を取得する。
 		/// </summary>
 		public double GetX() {
-			return *(double*)((int*)this.m_pNode + 2);
+			return this.m_pNode->X;
 		}
 
 		/// <summary>
 		/// Y座標を取得する。
 		/// </summary>
 		public double GetY() {
-			return *(double*)((int*)this.m_pNode + 4);
+			return this.m_pNode->Y;
 		}
 
 		public void Dispose() {
@@ -298,7 +296,7 @@ namespace FW_GPU_NET {
 		private void Dispose_() {
 			Graph2.NodePosition* pNode = this.m_pNode;
 			if (pNode != null) {
-				Module1.delete((void*)pNode);
+				Module1.delete(pNode);
 				this.m_pNode = null;
 			}
 		}
@@ -316,21 +314,21 @@ namespace FW_GPU_NET {
 		/// </summary>
 		/// <param name="pNode"></param>
 		public NodeBetweenness(Node pNode) {
-			Graph2.NodeBetweenness* ptr = (Graph2.NodeBetweenness*)Module1.@new(16u);
+			Graph2.NodeBetweenness* ptr = (Graph2.NodeBetweenness*)Module1.@new((uint)sizeof(Graph2.NodeBetweenness));
 			bool constructed = false;
 			Graph2.NodeBetweenness* betweenness;
 			try {
 				if (ptr != null) {
-					*(Graph2.Node**)ptr = pNode.GetBaseNode();
-					*((int*)ptr + 2) = 0;
-					*((int*)ptr + 3) = 0;
+					ptr->Node = pNode.GetBaseNode();
+					ptr->UsedCount = 0;
+					ptr->UsedStepSum = 0;
 				}
 				betweenness = ptr;
 				constructed = true;
 			}
 			finally {
 				if (!constructed) {
-					Module1.delete((void*)ptr);
+					Module1.delete(ptr);
 				}
 			}
 			this.m_pNode = betweenness;
@@ -348,7 +346,7 @@ namespace FW_GPU_NET {
 		/// </summary>
 		public uint UsedCount {
 			get {
-				return (uint)(*(int*)((int*)this.m_pNode + 2));
+				return (uint)this.m_pNode->UsedCount;
 			}
 		}
 
@@ -357,7 +355,7 @@ namespace FW_GPU_NET {
 		/// </summary>
 		public uint UsedStepSum {
 			get {
-				return (uint)(*(int*)((int*)this.m_pNode + 3));
+				return (uint)this.m_pNode->UsedStepSum;
 			}
 		}
 
@@ -381,7 +379,7 @@ namespace FW_GPU_NET {
 		private void Dispose_() {
 			Graph2.NodeBetweenness* pNode = this.m_pNode;
 			if (pNode != null) {
-				Module1.delete((void*)pNode);
+				Module1.delete(pNode);
 				this.m_pNode = null;
 			}
 		}

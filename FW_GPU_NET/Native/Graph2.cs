@@ -1,8 +1,8 @@
 /*
- * The native half's data, laid out in unmanaged memory so that the wrappers' fixed int offsets
- * hold on 64-bit machines: a node's ID at 0 and its use counts at 20 and 24; an edge's start and
- * end IDs at 0 and 4, its cost at 8 and its use count at 12; a position's node pointer at 0 and
- * its X and Y at 8 and 16; a betweenness record's node pointer at 0 and its counts at 8 and 12.
+ * The native half's data, laid out in unmanaged memory at fixed offsets: a node's ID at 0 and its
+ * use counts at 20 and 24; an edge's start and end IDs at 0 and 4, its cost at 8 and its use count
+ * at 12; a position's node pointer at 0 and its X and Y at 8 and 16; a betweenness record's node
+ * pointer at 0 and its counts at 8 and 12.
  */
 using System.Runtime.InteropServices;
 

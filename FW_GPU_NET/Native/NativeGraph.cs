@@ -142,8 +142,8 @@ internal static unsafe partial class Module1
 		{
 			delete(graph->Distances);
 			delete(graph->NextNodes);
-			graph->Distances = (float*)@new((uint)(nodeCount * 4 * nodeCount));
-			graph->NextNodes = (int*)@new((uint)(nodeCount * 4 * nodeCount));
+			graph->Distances = (float*)@new((uint)(nodeCount * sizeof(float) * nodeCount));
+			graph->NextNodes = (int*)@new((uint)(nodeCount * sizeof(int) * nodeCount));
 			graph->PathNodeCount = nodeCount;
 		}
 		return nodeCount;
@@ -181,11 +181,11 @@ internal static unsafe partial class Module1
 			for (int i = 0; i < nodeCount; i++)
 			{
 				float viaCost = distances[i * nodeCount + k];
-				if (viaCost != float.MaxValue)
+				if (viaCost != InfiniteCost())
 				{
 					for (int j = 0; j < nodeCount; j++)
 					{
-						double candidate = (double)distances[k * nodeCount + j] + (double)viaCost;
+						double candidate = (double)distances[k * nodeCount + j] + viaCost;
 						if (candidate < distances[i * nodeCount + j])
 						{
 							distances[i * nodeCount + j] = (float)candidate;
@@ -202,35 +202,35 @@ internal static unsafe partial class Module1
 	internal static bool RelaxPaths(Graph* graph)
 	{
 		graph->Type = Graph.ComputeType.Cpu;
-		uint nodeCount = (uint)graph->PathNodeCount;
+		int nodeCount = graph->PathNodeCount;
 		bool changed = false;
 		float* distances = graph->Distances;
 		int* nextNodes = graph->NextNodes;
-		for (int k = 0; k < (int)nodeCount; k++)
+		for (int k = 0; k < nodeCount; k++)
 		{
-			for (uint i = 0u; i < nodeCount; i++)
+			for (int i = 0; i < nodeCount; i++)
 			{
-				if (k == (int)i)
+				if (k == i)
 				{
 					continue;
 				}
-				for (uint j = 0u; j < nodeCount; j++)
+				for (int j = 0; j < nodeCount; j++)
 				{
-					if (j == i || k == (int)j)
+					if (j == i || k == j)
 					{
 						continue;
 					}
-					float toTarget = distances[(uint)k * nodeCount + j];
-					if (toTarget == float.MaxValue)
+					float toTarget = distances[k * nodeCount + j];
+					if (toTarget == InfiniteCost())
 					{
 						continue;
 					}
-					float toVia = distances[i * nodeCount + (uint)k];
-					if (toVia == float.MaxValue)
+					float toVia = distances[i * nodeCount + k];
+					if (toVia == InfiniteCost())
 					{
 						continue;
 					}
-					float candidate = (float)((double)toVia + (double)toTarget);
+					float candidate = (float)((double)toVia + toTarget);
 					if (candidate < distances[i * nodeCount + j])
 					{
 						distances[i * nodeCount + j] = candidate;
