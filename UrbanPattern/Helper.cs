@@ -10,7 +10,7 @@ namespace ZalmeVan.UrbanPattern
         public static void NewNormDistGenerator()
         {
             Troschuetz.Random.Generators.ALFGenerator generator = new Troschuetz.Random.Generators.ALFGenerator((int)DateTime.Now.Ticks);
-            NormDist = new NormalDistribution(generator); ;
+            NormDist = new NormalDistribution(generator);
         }
     }
 }

@@ -62,11 +62,11 @@ namespace ZalmeVan.UrbanPattern
         {
             get
             {
-                long heighestIdx = 0;
+                long highestIdx = 0;
                 foreach (InstructionNodeAbsolute node in Nodes)
-                    if (node.Index > heighestIdx)
-                        heighestIdx = node.Index;
-                return heighestIdx;
+                    if (node.Index > highestIdx)
+                        highestIdx = node.Index;
+                return highestIdx;
             }
         }
 
@@ -98,7 +98,7 @@ namespace ZalmeVan.UrbanPattern
             Initialize();
             // An identity of -1 takes the next value of the shared static m_LastID and advances
             // it; any other value is used unchanged as the ID and leaves the counter alone.
-            m_ID = identity == -1 ? m_ID = MultiPisaChromosomeBase.m_LastID++ : identity;
+            m_ID = identity == -1 ? MultiPisaChromosomeBase.m_LastID++ : identity;
         }
 
         /// <summary>
@@ -150,15 +150,15 @@ namespace ZalmeVan.UrbanPattern
 
 
             int index = 0;
-            foreach (Vector2d startEdge in InitalNetwork.Vertices)
+            foreach (Vector2d vertex in InitalNetwork.Vertices)
             {
                 // Seeds pass a bounding-box test and are numbered in the order the initial network
                 // enumerates its vertices.
-                if (TestSeedNode(startEdge))
+                if (TestSeedNode(vertex))
                 {
                     InstructionNodeAbsolute startNode = new InstructionNodeAbsolute(index);
                     index++;
-                    Vector2d sourceNode = new Vector2d(startEdge.X - 0, startEdge.Y - 0);
+                    Vector2d sourceNode = new Vector2d(vertex.X - 0, vertex.Y - 0);
                     startNode.Position = sourceNode;
                     // Angle and Length hold the seed's polar coordinates about (0, 0); for
                     // example, a vertex at (6, 8) gets Length 10.
@@ -264,7 +264,7 @@ namespace ZalmeVan.UrbanPattern
             // Recursively collects all descendants of parIdx, excluding parIdx itself, into the
             // list passed in, which is also returned; ParentIndex cycles would recurse without
             // end.
-            List<InstructionNodeAbsolute> parents = Nodes.FindAll(InstructionNodeAbsolute => InstructionNodeAbsolute.ParentIndex == parIdx);
+            List<InstructionNodeAbsolute> parents = Nodes.FindAll(node => node.ParentIndex == parIdx);
             if (parents.Count > 0)
             {
                 branchNodes.AddRange(parents);
@@ -281,14 +281,14 @@ namespace ZalmeVan.UrbanPattern
         {
             // The pattern starts from the border; GrowStreetPatternNew then receives this tree and
             // the initial network, and CleanUp runs after growth, before QGraph is returned.
-            StreetPattern StreetPattern = new StreetPattern(Border);
+            StreetPattern streetPattern = new StreetPattern(Border);
             Subdivision subdiv = new Subdivision();
             foreach (UndirectedEdge<Vector2d> edge in InitalNetwork.Edges)
                 subdiv.AddEdge(edge.Source.ToPointD(), edge.Target.ToPointD());
-            StreetPattern.GrowStreetPatternNew(this, InitalNetwork);
-            StreetPattern.CleanUp();
+            streetPattern.GrowStreetPatternNew(this, InitalNetwork);
+            streetPattern.CleanUp();
            
-            return StreetPattern.QGraph;
+            return streetPattern.QGraph;
         }
 
         /// <summary>
@@ -311,7 +311,7 @@ namespace ZalmeVan.UrbanPattern
         public override void Mutate()
         {
             // Candidates are nodes with ParentIndex up to TreeDepth, seeds included.
-            List<InstructionNodeAbsolute> nodes = Nodes.FindAll(InstructionNodeAbsolute => InstructionNodeAbsolute.ParentIndex <= TreeDepth);
+            List<InstructionNodeAbsolute> nodes = Nodes.FindAll(node => node.ParentIndex <= TreeDepth);
             // Takes 5% of the candidates, rounded up: 21 candidates give 2 mutations.
             int mutationCount = Convert.ToInt16(Math.Ceiling(nodes.Count * 0.05));
 
@@ -352,7 +352,7 @@ namespace ZalmeVan.UrbanPattern
 
             if (p != null)
             {
-                List<InstructionNodeAbsolute> nodes = Nodes.FindAll(InstructionNodeAbsolute => InstructionNodeAbsolute.ParentIndex < TreeDepth);
+                List<InstructionNodeAbsolute> nodes = Nodes.FindAll(node => node.ParentIndex < TreeDepth);
                 if (nodes.Count < 4)
                     return;
                 // Picks position 3 or later; a tree with fewer than four candidates is left as it
@@ -365,7 +365,7 @@ namespace ZalmeVan.UrbanPattern
                 oldBranch = FindBranch(oldBranch, nRoot.Index);
                 oldBranch.Add(nRoot);
 
-                List<InstructionNodeAbsolute> pNodes = p.Nodes.FindAll(InstructionNodeAbsolute => InstructionNodeAbsolute.ParentIndex < p.TreeDepth);
+                List<InstructionNodeAbsolute> pNodes = p.Nodes.FindAll(node => node.ParentIndex < p.TreeDepth);
                 if (pNodes.Count < 4)
                     return;
                 int pn = Rnd.Next(pNodes.Count - 3) + 3;
