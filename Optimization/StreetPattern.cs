@@ -24,7 +24,7 @@ namespace ZalmeVan.Optimization
         private Poly2D _outerBorder;
         private Dictionary<PointD, DataNode> _refNodes;
         private Vector3d[,] _topoPoints;
-        List<Func<Vector2d, Vector2d, Vector2d>> _cusomFunctions;
+        List<Func<Vector2d, Vector2d, Vector2d>> _customFunctions;
         public Subdivision Graph { get; set; }
         public UndirectedGraph<Vector2d, UndirectedEdge<Vector2d>> QGraph { get; set; }
 
@@ -52,7 +52,7 @@ namespace ZalmeVan.Optimization
             _refNodes = new Dictionary<PointD, DataNode>();
             _topoPoints = topoPoints;
             ControlParameters.MaxSlope = maxHighDiff;
-            _cusomFunctions = customFunctions;
+            _customFunctions = customFunctions;
         }
 
         public StreetPattern(Poly2D bord, Poly2D outerBorder = null, Vector3d[,] topoPoints = null, List<Func<Vector2d, Vector2d, Vector2d>> customFunctions = null){
@@ -69,7 +69,7 @@ namespace ZalmeVan.Optimization
             Graph = new Subdivision();
             _refNodes = new Dictionary<PointD, DataNode>();
             _topoPoints = topoPoints;
-            _cusomFunctions = customFunctions;
+            _customFunctions = customFunctions;
         }
 
         public void SubdivisionToQGraph(){
@@ -149,7 +149,7 @@ namespace ZalmeVan.Optimization
                                 for (int i = 1; i < nC; i++){
                                     Vector2d curNode = neighbours[i];
                                     double clockWiseAng = GeoAlgorithms2D.AngleBetween(lastPt, curNode, parentPt);
-                                    clockWiseAng = 57.29577951308232 * clockWiseAng;
+                                    clockWiseAng = 180 / Math.PI * clockWiseAng;
                                     if (clockWiseAng < 0){
                                         clockWiseAng = 360 + clockWiseAng;
                                     }
@@ -303,7 +303,7 @@ namespace ZalmeVan.Optimization
                                 {
                                     Vector2d curNode = neighbours[i];
                                     double clockWiseAng = GeoAlgorithms2D.AngleBetween(lastPt, curNode, parentPt);
-                                    clockWiseAng = 57.29577951308232 * clockWiseAng;
+                                    clockWiseAng = 180 / Math.PI * clockWiseAng;
                                     if (clockWiseAng < 0)
                                     {
                                         clockWiseAng = 360 + clockWiseAng;
@@ -422,8 +422,8 @@ namespace ZalmeVan.Optimization
                 curGraph.AddVertex(parentPt);
             }
 
-            if(_cusomFunctions != null && _cusomFunctions.Count > 0 && !isBorderEdge){
-                foreach(Func<Vector2d, Vector2d,Vector2d> cF in _cusomFunctions){
+            if(_customFunctions != null && _customFunctions.Count > 0 && !isBorderEdge){
+                foreach(Func<Vector2d, Vector2d,Vector2d> cF in _customFunctions){
                     newPt = cF(parentPt, newPt);
                 }
                 if(newPt.X == -1.1111 && newPt.Y == -1.1111){
@@ -550,7 +550,7 @@ namespace ZalmeVan.Optimization
                 cleanIt++;
             }
 
-            if (_topoPoints != null && (_cusomFunctions == null || _cusomFunctions.Count == 0) && !isBorderEdge && ControlParameters.MaxSlope < Int32.MaxValue){
+            if (_topoPoints != null && (_customFunctions == null || _customFunctions.Count == 0) && !isBorderEdge && ControlParameters.MaxSlope < Int32.MaxValue){
                 double hDiff = ComputeHeightDifference(parentPt, newPt);
                 double curDist = GeoAlgorithms2D.DistancePoints(parentPt, newPt);
                 if (curDist>0 && Math.Abs(GeoAlgorithms2D.RadianToDegree(Math.Atan(hDiff / curDist))) > ControlParameters.MaxSlope){
@@ -749,7 +749,7 @@ namespace ZalmeVan.Optimization
                                         PointD curNode = curGNode.Neighbours[i];
                                         double clockWiseAng;
                                         clockWiseAng = curGNode.Point.AngleBetween(lastPt, curNode);
-                                        clockWiseAng = 57.29577951308232 * clockWiseAng;
+                                        clockWiseAng = 180 / Math.PI * clockWiseAng;
                                         if (clockWiseAng < 0)
                                         {
                                             clockWiseAng = 360 + clockWiseAng;
@@ -949,7 +949,7 @@ namespace ZalmeVan.Optimization
                     PointD curNode = pNode.Neighbours[i];
                     double clockWiseAng;
                     clockWiseAng = pNode.Point.AngleBetween(lastPt, curNode);
-                    clockWiseAng = 57.29577951308232 * clockWiseAng;
+                    clockWiseAng = 180 / Math.PI * clockWiseAng;
                     if (clockWiseAng < 0){
                         clockWiseAng = 360 + clockWiseAng;
                     }
@@ -986,13 +986,13 @@ namespace ZalmeVan.Optimization
                 }
                 int rotRad = _refNodes[parentPt].AngleToGrow;
                 if (_rotSymmetryR){
-                    angleToGrow = (0.017453292519943295) * (angleToGrow + InstructionTreePisa.Rnd.Next(Math.Min(0, rotRad), Math.Max(0, rotRad)));
+                    angleToGrow = Math.PI / 180 * (angleToGrow + InstructionTreePisa.Rnd.Next(Math.Min(0, rotRad), Math.Max(0, rotRad)));
                 }
                 else if (_rotSymmetryL){
-                    angleToGrow = (0.017453292519943295) * (rotRad - InstructionTreePisa.Rnd.Next(Math.Min(0, rotRad), Math.Max(0, rotRad)));
+                    angleToGrow = Math.PI / 180 * (rotRad - InstructionTreePisa.Rnd.Next(Math.Min(0, rotRad), Math.Max(0, rotRad)));
                 }
                 else{
-                    angleToGrow = (0.017453292519943295) * (angleToGrow + rotRad);
+                    angleToGrow = Math.PI / 180 * (angleToGrow + rotRad);
                 }
                 
                 PointD newPt = GeoAlgorithms2D.RotatePoint(parentPt.ToVector2D(), lastPt.ToVector2D(), angleToGrow).ToPointD();
@@ -1019,7 +1019,7 @@ namespace ZalmeVan.Optimization
                         intersectingNodes.Add(newPt);
                     }
                 }
-                if (_topoPoints != null && (_cusomFunctions == null || _cusomFunctions.Count == 0) && ControlParameters.MaxSlope < Int32.MaxValue)
+                if (_topoPoints != null && (_customFunctions == null || _customFunctions.Count == 0) && ControlParameters.MaxSlope < Int32.MaxValue)
                 {
                     double hDiff = ComputeHeightDifference(parentPt.ToVector2D(), newPt.ToVector2D());
                     double curDist = GeoAlgorithms2D.DistancePoints(parentPt.ToVector2D(), newPt.ToVector2D());

@@ -19,7 +19,7 @@ namespace ZalmeVan.Optimization.Chromosomes
         }
 
 
-        public int Indentity
+        public int Identity
         {
             get { throw new NotImplementedException(); }
         }

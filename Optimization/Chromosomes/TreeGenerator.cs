@@ -52,10 +52,10 @@ namespace ZalmeVan.Optimization.Chromosomes
         {
 
             var edges = edgesToSearch.Select(edge => new Tuple<Vector2d,Vector2d>(edge.Source, edge.Target));
-            var edgeArray = new HashSet<Tuple<Vector2d, Vector2d>>(edges);
-            var edgeArray2 = new HashSet<Tuple<Vector2d, Vector2d>>(edges);
-            edgeArray2.Remove(new Tuple<Vector2d, Vector2d>(initEdge.Source, initEdge.Target));
-            edgeArray2.Remove(new Tuple<Vector2d, Vector2d>(initEdge.Target, initEdge.Source));
+            var edgeSet = new HashSet<Tuple<Vector2d, Vector2d>>(edges);
+            var unvisitedEdges = new HashSet<Tuple<Vector2d, Vector2d>>(edges);
+            unvisitedEdges.Remove(new Tuple<Vector2d, Vector2d>(initEdge.Source, initEdge.Target));
+            unvisitedEdges.Remove(new Tuple<Vector2d, Vector2d>(initEdge.Target, initEdge.Source));
 
             var vertexDict = new Dictionary<long, Tuple<InstructionNodeAbsolute, Vector2d>>(graph.VertexCount);
 
@@ -107,11 +107,11 @@ namespace ZalmeVan.Optimization.Chromosomes
                     var edgeCombi2 = new Tuple<Vector2d, Vector2d>(adVertex, currentVertex);
 
 
-                    if (!usedEdgeCombinations.Contains(edgeCombi) && !usedEdgeCombinations.Contains(edgeCombi2) && adVertex != parentVertex.Item2 && (edgeArray.Contains(edgeCombi) || edgeArray.Contains(edgeCombi2)))
+                    if (!usedEdgeCombinations.Contains(edgeCombi) && !usedEdgeCombinations.Contains(edgeCombi2) && adVertex != parentVertex.Item2 && (edgeSet.Contains(edgeCombi) || edgeSet.Contains(edgeCombi2)))
                     {
                         InstructionNodeAbsolute iNode = new InstructionNodeAbsolute(id++);
-                        var angleTest = GeoAlgorithms2D.AngleBetweenDegree(parentVertex.Item2, adVertex, currentVertex);
-                        iNode.Angle = Convert.ToSingle((360 + GeoAlgorithms2D.AngleBetweenDegree(parentVertex.Item2, adVertex, currentVertex)) % 360);
+                        var angle = GeoAlgorithms2D.AngleBetweenDegree(parentVertex.Item2, adVertex, currentVertex);
+                        iNode.Angle = Convert.ToSingle((360 + angle) % 360);
                         iNode.Length = Convert.ToSingle(currentVertex.Distance(adVertex));
                         iNode.Parent = currentIndividual;
                         tree.AddNode(iNode);
@@ -120,17 +120,17 @@ namespace ZalmeVan.Optimization.Chromosomes
                         vertexDict[iNode.Index] = new Tuple<InstructionNodeAbsolute, Vector2d>(iNode, adVertex);
 
                         usedEdgeCombinations.Add(edgeCombi);
-                        edgeArray2.Remove(edgeCombi);
-                        edgeArray2.Remove(edgeCombi2);
+                        unvisitedEdges.Remove(edgeCombi);
+                        unvisitedEdges.Remove(edgeCombi2);
 
                     }
 
                 }
             }
-            if (avoidMinima && edgeArray2.Count > 0)
+            if (avoidMinima && unvisitedEdges.Count > 0)
             {
-                var mEdge = edgeArray2.Select(f => new UndirectedEdge<Vector2d>(f.Item1, f.Item2)).First<UndirectedEdge<Vector2d>>();
-                var newTree = CreateTreePisa(mEdge, graph, edgesToSearch, false);
+                var unvisitedEdge = unvisitedEdges.Select(f => new UndirectedEdge<Vector2d>(f.Item1, f.Item2)).First<UndirectedEdge<Vector2d>>();
+                var newTree = CreateTreePisa(unvisitedEdge, graph, edgesToSearch, false);
                 if (newTree.Nodes.Count() > tree.Nodes.Count())
                     return newTree;
             }

@@ -39,16 +39,16 @@ namespace ZalmeVan.Optimization.ClusterAnalysis
         }
 
 
-        public Vector2d GetCenter(UndirectedEdge<Vector2d> v1, UndirectedEdge<Vector2d> v2)
+        public Vector2d GetCenter(UndirectedEdge<Vector2d> edge1, UndirectedEdge<Vector2d> edge2)
         {
 
-            if (v1.Source == v2.Source || v1.Source == v2.Target)
+            if (edge1.Source == edge2.Source || edge1.Source == edge2.Target)
             {
-                return v1.Source;
+                return edge1.Source;
             }
-            else if (v1.Target == v2.Target || v1.Target == v2.Source)
+            else if (edge1.Target == edge2.Target || edge1.Target == edge2.Source)
             {
-                return v1.Target;
+                return edge1.Target;
             }
             else
             {             
@@ -60,14 +60,14 @@ namespace ZalmeVan.Optimization.ClusterAnalysis
         public List<Poly2D> GetBlocks(IEnumerable<UndirectedEdge<Vector2d>> edges)
         {
             var materialList = new List<NetTopologySuite.Geometries.Geometry>();
-            var wktR = new WKTReader(new GeometryFactory());
+            var wktReader = new WKTReader(new GeometryFactory());
 
             foreach (var edge in edges.Select(e => new Line2D(e.Source, e.Target)))
             {
                 if (edge.Start != edge.End)
                 {
                     var lineString = GeometryConverter.ToLineString(edge, -1);
-                    materialList.Add(wktR.Read(lineString.ToString()));
+                    materialList.Add(wktReader.Read(lineString.ToString()));
                 }          
             }
             ICollection<NetTopologySuite.Geometries.Geometry> result = GeoAlgorithms2D.Polygonize(GeoAlgorithms2D.Add_lines_to_graph(materialList));

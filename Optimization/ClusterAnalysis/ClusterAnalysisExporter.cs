@@ -342,15 +342,15 @@ namespace ZalmeVan.Optimization.ClusterAnalysis
         IEnumerable<Tuple<MinMaxSum<double>, MinMaxSum<double>>> GetIntegrationAndChoice()
         {
             Graph g = graph.GenerateFWGpuGraph();
-            var garph2 = ZalmeVan.Evaluation.GraphTools.GenerateInverseDoubleGraph(g);
+            var inverseGraph = ZalmeVan.Evaluation.GraphTools.GenerateInverseDoubleGraph(g);
             var eval = new ShortestPath(graph);
-            eval.Evaluate(new ToolStripProgressBar(), g, garph2);
+            eval.Evaluate(new ToolStripProgressBar(), g, inverseGraph);
             var integration = eval.GetNormCentralityStepsArray();
             var choice = eval.GetNormChoiceArray();
 
             g.ClearGraph();
             g.Dispose();
-            garph2.Dispose();
+            inverseGraph.Dispose();
 
             for (int i = 0; i < ClusterCount; i++)
                 yield return GetClusterIntegrationAndChoice(integration, choice, i);
@@ -410,8 +410,8 @@ namespace ZalmeVan.Optimization.ClusterAnalysis
             double variance = 0;
             foreach (var key in keys)
             {
-                var tmp = key - avg;
-                variance += tmp * tmp * variances[key];
+                var deviation = key - avg;
+                variance += deviation * deviation * variances[key];
             }
 
             return Math.Sqrt(variance) * stepSize;
