@@ -86,7 +86,7 @@ namespace ZalmeVan.Geometry
             // k runs for max(N, keys.Length) steps, so every key is used at least once and short
             // key arrays are cycled; for example, 3 keys give 624 steps with j going 0, 1, 2, 0,
             // and so on.
-            int k = (int)(N > keys.Length ? N : keys.Length);
+            int k = N > keys.Length ? N : keys.Length;
             for (; k > 0; k--)
             {
                 uint mtt = mt[i - 1];
@@ -100,7 +100,7 @@ namespace ZalmeVan.Geometry
 
             // A second pass of N−1 steps mixes each word with its predecessor again and subtracts
             // the index, continuing i from where the first pass stopped.
-            for (k = (int)(N - 1); k > 0; k--)
+            for (k = N - 1; k > 0; k--)
             {
                 uint mtt = mt[i - 1];
                 mt[i] = (mt[i] ^ (mtt ^ (mtt >> 30)) * 1566083941U) - (uint)i;
@@ -109,7 +109,7 @@ namespace ZalmeVan.Geometry
 
             // Sets mt[0] to a value with only the top bit set, so the state array is never all
             // zeros, whatever keys were given.
-            mt[0] = 0x80000000;
+            mt[0] = UPPER_MASK;
         }
 
         /// <summary>
@@ -172,7 +172,7 @@ namespace ZalmeVan.Geometry
         {
             // Dividing by 2^32−1 makes the largest word map to exactly 1.0, so both ends of the
             // range can be reached.
-            return NextUnsigned() * (1.0 / 4294967295.0); /* divided by 2^32-1 */
+            return NextUnsigned() * (1.0 / uint.MaxValue); /* divided by 2^32-1 */
         }
 
         /// <summary>Generates a random number within the open interval (0,1).

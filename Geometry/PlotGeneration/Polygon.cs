@@ -989,10 +989,10 @@ namespace ZalmeVan.Geometry.PlotGeneration
                 retPolygons.Add(offsetPolygon.ToArray());
             }
 
-            Polygon[] arrayRature = ToPolygonArrayFromVector2dArray(retPolygons.ToArray());
-            if (arrayRature.Length != 0)
+            Polygon[] offsetPolygons = ToPolygonArrayFromVector2dArray(retPolygons.ToArray());
+            if (offsetPolygons.Length != 0)
             {
-                return arrayRature[0];
+                return offsetPolygons[0];
             }
             else
             {
