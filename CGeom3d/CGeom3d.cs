@@ -664,16 +664,16 @@ public partial class CGeom3d : IDisposable
 		P.op_Subtraction(ref shifted, L.p);
 		Vec_3d assignedShifted = default(Vec_3d);
 		P.op_Assign(ref assignedShifted, shifted);
-		double ySquared = Module1.kb(L.v.y, 2);
-		double lengthYZ = Math.Sqrt(Module1.kb(L.v.z, 2) + ySquared);
+		double ySquared = Module1.Pow(L.v.y, 2);
+		double lengthYZ = Math.Sqrt(Module1.Pow(L.v.z, 2) + ySquared);
 		if (lengthYZ > 0.0)
 		{
 			Vec_3d v = L.v;
 			Rot_X_3d(P, v.y / lengthYZ, v.z / lengthYZ);
 		}
-		double xSquared = Module1.kb(L.v.x, 2);
-		double ySquared2 = Module1.kb(L.v.y, 2);
-		double length = Math.Sqrt(Module1.kb(L.v.z, 2) + (ySquared2 + xSquared));
+		double xSquared = Module1.Pow(L.v.x, 2);
+		double ySquared2 = Module1.Pow(L.v.y, 2);
+		double length = Math.Sqrt(Module1.Pow(L.v.z, 2) + (ySquared2 + xSquared));
 		if (length > 0.0)
 		{
 			Rot_Y_3d(P, 0.0 - L.v.x / length, lengthYZ / length);
@@ -696,15 +696,15 @@ public partial class CGeom3d : IDisposable
 
 	public static void Rot_Achse_3d(Vec_3d P, Vec_3d A, double sinwl, double coswl)
 	{
-		double ySquared = Module1.kb(A.y, 2);
-		double lengthYZ = Math.Sqrt(Module1.kb(A.z, 2) + ySquared);
+		double ySquared = Module1.Pow(A.y, 2);
+		double lengthYZ = Math.Sqrt(Module1.Pow(A.z, 2) + ySquared);
 		if (lengthYZ > 0.0)
 		{
 			Rot_X_3d(P, A.y / lengthYZ, A.z / lengthYZ);
 		}
-		double xSquared = Module1.kb(A.x, 2);
-		double ySquared2 = Module1.kb(A.y, 2);
-		double length = Math.Sqrt(Module1.kb(A.z, 2) + (ySquared2 + xSquared));
+		double xSquared = Module1.Pow(A.x, 2);
+		double ySquared2 = Module1.Pow(A.y, 2);
+		double length = Math.Sqrt(Module1.Pow(A.z, 2) + (ySquared2 + xSquared));
 		if (length > 0.0)
 		{
 			Rot_Y_3d(P, 0.0 - A.x / length, lengthYZ / length);
@@ -864,12 +864,12 @@ public partial class CGeom3d : IDisposable
 		Pu.op_SubtractionAssignment(ref result5, P3);
 		Pu2.op_SubtractionAssignment(ref result6, P3);
 		double angle3 = Math.Acos(Module1.cos(Pu, Pu2));
-		return Module1.kb((Math.Sqrt(radius1Squared) + radius2Length + Math.Sqrt(radius3Squared)) / 3.0, 2) * (angle2 + angle1 + angle3 - Math.PI);
+		return Module1.Pow((Math.Sqrt(radius1Squared) + radius2Length + Math.Sqrt(radius3Squared)) / 3.0, 2) * (angle2 + angle1 + angle3 - Math.PI);
 	}
 
 	public static double AreaSphereTriangle(double alpha, double beta, double gamma, double radius)
 	{
-		return Module1.kb(radius, 2) * (alpha + beta + gamma - Math.PI);
+		return Module1.Pow(radius, 2) * (alpha + beta + gamma - Math.PI);
 	}
 
 	public static float AreaSphereTriangle_Normalized(Vec_3d P1, Vec_3d P2, Vec_3d P3)

@@ -20,7 +20,7 @@ public static class Module1
 	}
 
 	/// <summary>x to the power n.</summary>
-	public static double kb(double x, int n)
+	public static double Pow(double x, int n)
 	{
 		return Math.Pow(x, n);
 	}
